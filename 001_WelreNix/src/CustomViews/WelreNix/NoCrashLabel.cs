@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace WelreNix.CustomViews
+{
+    /// <summary>
+    /// https://github.com/xamarin/Xamarin.Forms/issues/4533
+    /// </summary>
+    public class NoCrashLabel : Label
+    {
+    }
+}

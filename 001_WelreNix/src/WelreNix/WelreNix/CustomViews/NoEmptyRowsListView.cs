@@ -1,0 +1,7 @@
+using Xamarin.Forms;
+
+namespace WelreNix.CustomViews
+{
+    public class NoEmptyRowsListView : ListView
+    { }
+}

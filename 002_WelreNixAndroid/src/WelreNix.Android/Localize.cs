@@ -1,0 +1,24 @@
+using WelreNix.DependencyServices;
+using System.Globalization;
+
+namespace WelreNix.Droid
+{
+	/// <summary>
+	/// Localize.
+	/// </summary>
+	public class Localize : ILocalize
+	{
+		/// <summary>
+		/// Gets the current culture info.
+		/// </summary>
+		/// <returns>The current culture info.</returns>
+		public CultureInfo GetCurrentCultureInfo()
+		{
+			var androidLocale = Java.Util.Locale.Default;
+			var netLanguage = androidLocale.ToString().Replace("_", "-");  // turns pt_BR into pt-BR
+			var ci = new CultureInfo(netLanguage);
+
+			return ci;
+		}
+    }
+}

@@ -1,0 +1,26 @@
+using Android.Widget;
+using WelreNix.DependencyServices;
+using Plugin.CurrentActivity;
+using System;
+using System.Threading.Tasks;
+using static Android.Widget.Toast;
+
+namespace WelreNix.Droid
+{
+    public class ToastNotifier : IToastNotifier
+    {
+        public Task<bool> Notify(ToastNotificationType type, string title, string description, TimeSpan duration, object context = null)
+        {
+            var tcs = new TaskCompletionSource<bool>();
+
+            MakeText(CrossCurrentActivity.Current.Activity, description, ToastLength.Short).Show();
+
+            return tcs.Task;
+        }
+
+        public void HideAll()
+        {
+
+        }
+    }
+}
