@@ -1,7 +1,7 @@
 using Acr.UserDialogs;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
-using VelriZaCore.Utils;
+using NavCenterCore.Utils;
 using WelreNix.API;
 using WelreNix.CustomViews;
 using WelreNix.Helpers;

@@ -3,11 +3,10 @@ using Android.Util;
 using Android.Widget;
 using WelreNix.DependencyServices;
 using WelreNix.Pages;
-using WelreNix.ViewModels;
 using System.Linq;
 using Xamarin.Forms;
-using static WelreNix.Utilities.PCLEnums;
 
+[assembly: Dependency(typeof(WelreNix.Droid.AndroidMethods))]
 namespace WelreNix.Droid
 {
     public class AndroidMethods : IAndroidMethods

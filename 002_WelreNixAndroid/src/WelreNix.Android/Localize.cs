@@ -1,6 +1,8 @@
 using WelreNix.DependencyServices;
 using System.Globalization;
+using Xamarin.Forms;
 
+[assembly: Dependency(typeof(WelreNix.Droid.Localize))]
 namespace WelreNix.Droid
 {
 	/// <summary>

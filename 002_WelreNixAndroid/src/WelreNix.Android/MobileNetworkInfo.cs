@@ -3,6 +3,7 @@ using WelreNix.DependencyServices;
 using Plugin.CurrentActivity;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(WelreNix.Droid.MobileNetworkInfo))]
 namespace WelreNix.Droid
 {
     public class MobileNetworkInfo : IMobileNetworkInfo

@@ -5,6 +5,7 @@ using WelreNix.DependencyServices;
 using Plugin.CurrentActivity;
 using Xamarin.Forms;
 
+[assembly: Dependency(typeof(WelreNix.Droid.SMSMessaging))]
 namespace WelreNix.Droid
 {
     public class SMSMessaging : ISMSMessaging

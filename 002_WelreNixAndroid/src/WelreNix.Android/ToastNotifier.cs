@@ -4,7 +4,9 @@ using Plugin.CurrentActivity;
 using System;
 using System.Threading.Tasks;
 using static Android.Widget.Toast;
+using Xamarin.Forms;
 
+[assembly: Dependency(typeof(WelreNix.Droid.ToastNotifier))]
 namespace WelreNix.Droid
 {
     public class ToastNotifier : IToastNotifier

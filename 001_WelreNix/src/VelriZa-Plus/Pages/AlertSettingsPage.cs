@@ -190,7 +190,7 @@ namespace WelreNix.Pages
                 SwitchCell ignitionOffCell = new SwitchCell
                 {
                     Text = labels.Item2,
-                    On = UnitAlertInfo.IgnitionAlertInfo.AlertState != AlertState.Off
+                    On = UnitAlertInfo.IgnitionOffAlertInfo.AlertState != AlertState.Off
                 };
 
                 ignitionOffCell.OnChanged += async (s, e) =>

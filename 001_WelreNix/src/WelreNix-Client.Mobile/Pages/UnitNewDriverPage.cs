@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using WelreNix.Style;
 using WelreNix.API;
-using WelreNix.Models;
 using Acr.UserDialogs;
 using NavCenterCore.Utils;
 using Microsoft.AppCenter.Analytics;

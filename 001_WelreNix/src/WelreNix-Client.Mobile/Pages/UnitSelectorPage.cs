@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using WelreNix.API;
 using Syncfusion.ListView.XForms;
 using WelreNix.Style;
-using WelreNix.Models;
 
 namespace WelreNix.Pages
 {

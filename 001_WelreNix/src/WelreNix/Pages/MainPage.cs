@@ -94,7 +94,7 @@ namespace WelreNix.Pages
                   #endregion
 
                   #region map
-                  _map = new WELNOLIOMap (span: MapSpan.FromCenterAndRadius (new Position (latitude: 47, longitude: 19), Distance.FromMiles (150)));
+                  _map = new WELNOLIOMap (region: MapSpan.FromCenterAndRadius (new Position (latitude: 47, longitude: 19), Distance.FromMiles (150)));
                   _map.MapType = (MapType)Settings.MapTypeSettings;
 
                   switch (Device.RuntimePlatform)

@@ -257,7 +257,7 @@ namespace WelreNix.Pages
                 }
             };
 
-            if (Settings.UserTypeSettings == (int)UserType.Admin || Settings.UserTypeSettings == (int)UserType.PowerUser)
+            if (Settings.UserTypeSettings == (int)NVCAPIConstants.UserType.ADMIN || Settings.UserTypeSettings == (int)NVCAPIConstants.UserType.POWER_USER)
             {
                 buttonGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(80, GridUnitType.Absolute) });
             }
@@ -387,7 +387,7 @@ namespace WelreNix.Pages
             buttonGrid.Children.Add(odometerButton, 6, 0);
             buttonGrid.Children.Add(alertsButton, 7, 0);
 
-            if (Settings.UserTypeSettings == (int)UserType.Admin || Settings.UserTypeSettings == (int)UserType.PowerUser)
+            if (Settings.UserTypeSettings == (int)NVCAPIConstants.UserType.ADMIN || Settings.UserTypeSettings == (int)NVCAPIConstants.UserType.POWER_USER)
             {
                 buttonGrid.Children.Add(driverButton, 8, 0);
             }

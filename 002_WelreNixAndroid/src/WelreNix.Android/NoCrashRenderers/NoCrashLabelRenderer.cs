@@ -6,6 +6,7 @@ using NControl.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(WelreNix.CustomViews.NoCrashLabel), typeof(WelreNix.Droid.NoCrashLabelRenderer))]
 namespace WelreNix.Droid
 {
     public class NoCrashLabelRenderer : LabelRenderer

@@ -6,6 +6,7 @@ using NControl.Droid;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(WelreNix.CustomViews.NoCrashNControlView), typeof(WelreNix.Droid.NoCrashNControlRenderer))]
 namespace WelreNix.Droid
 {
     /// <summary>

@@ -9,6 +9,7 @@ using WelreNix.API;
 using WelreNix.Helpers;
 using WelreNix.Style;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace WelreNix.Pages
@@ -37,6 +38,13 @@ namespace WelreNix.Pages
             Title = _unit.Label + " " + AppResources.Odometer.ToLower();
 
             Padding = new Thickness(0);
+
+            ToolbarItems.Add(new ToolbarItem
+            {
+                Text = AppResources.OdometerValues,
+                Order = ToolbarItemOrder.Primary,
+                Command = new Command(async () => await ShowOdometerList())
+            });
 
             #region labels and buttons
 

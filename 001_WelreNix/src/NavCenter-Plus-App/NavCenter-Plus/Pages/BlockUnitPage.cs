@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using WelreNix.Helpers;
 using WelreNix.API;

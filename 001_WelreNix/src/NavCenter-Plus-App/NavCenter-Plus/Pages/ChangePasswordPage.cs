@@ -5,6 +5,7 @@ using WelreNix.Style;
 using Acr.UserDialogs;
 using Xamarin.Forms;
 using System.Threading.Tasks;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;

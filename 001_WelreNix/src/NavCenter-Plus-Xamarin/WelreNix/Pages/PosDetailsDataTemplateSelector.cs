@@ -1,5 +1,4 @@
 using WelreNix.API;
-using WelreNix.Core;
 using WelreNix.Style;
 using System;
 using Xamarin.Forms;

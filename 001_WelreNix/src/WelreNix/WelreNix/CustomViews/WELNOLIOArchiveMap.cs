@@ -5,11 +5,9 @@ using Xamarin.Forms.Maps;
 
 using WelreNix.CustomViews;
 
-using WelreNix.Controllers;
 
 using WelreNix.API;
 using WelreNix.Helpers;
-using WelreNix.MapGraphic;
 using WelreNix.MapUtils.DistanceCalculation;
 
 

@@ -7,11 +7,9 @@ using Xamarin.Forms.Maps;
 
 using WelreNix.CustomViews;
 
-using WelreNix.Controllers;
 
 using WelreNix.API;
 using WelreNix.Helpers;
-using WelreNix.MapGraphic;
 using WelreNix.MapUtils.DistanceCalculation;
 using NControl.Controls;
 

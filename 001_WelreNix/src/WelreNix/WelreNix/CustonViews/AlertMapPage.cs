@@ -7,7 +7,7 @@ using WelreNix.Helpers;
 using WelreNix.MapUtils;
 using WelreNix.Style;
 using WelreNix.Utils;
-using VelriZaCore.Utils;
+using NavCenterCore.Utils;
 using Plugin.ExternalMaps;
 using Plugin.ExternalMaps.Abstractions;
 using Plugin.Share;

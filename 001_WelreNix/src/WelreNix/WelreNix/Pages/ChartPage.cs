@@ -17,6 +17,7 @@ using NavCenterCore.Utils;
 using Syncfusion.SfChart.XForms;
 
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace WelreNix.Pages

@@ -4,6 +4,7 @@ using WelreNix.Helpers;
 using WelreNix.Style;
 
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 
 namespace WelreNix.Pages

@@ -26,6 +26,7 @@ using Plugin.CurrentActivity;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: ExportRenderer(typeof(WelreNix.MapCat.MapCatMapView), typeof(WelreNix.Droid.Renderers.MapCatMapViewRenderer))]
 namespace WelreNix.Droid.Renderers
 {
     public class MapCatMapViewRenderer : ViewRenderer<MapCatMapView, Android.Views.View>, IOnMapReadyCallback

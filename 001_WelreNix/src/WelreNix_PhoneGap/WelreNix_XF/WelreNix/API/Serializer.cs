@@ -6,7 +6,7 @@ using System.Xml;
 
 namespace WelreNix.API
 {
-    public class Serializer
+    public static class Serializer
     {
         public static string DataContractSerialize(object objectToSerialize, List<System.Type> knownTypes = null)
         {
@@ -22,7 +22,7 @@ namespace WelreNix.API
             return stringBuilder.ToString();
         }
 
-        public static object DataContractDeserialize(string serialized, System.Type objectType, List<System.Type> knownTypes = null)
+        public static object DataContractDeserialize(this string serialized, System.Type objectType, List<System.Type> knownTypes = null)
         {
             DataContractSerializer dataContractSerializer = new DataContractSerializer(objectType, knownTypes);
 

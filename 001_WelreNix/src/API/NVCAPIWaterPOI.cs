@@ -1,0 +1,9 @@
+using System.Runtime.Serialization;
+
+namespace WelreNix.API
+{
+    [DataContract(Namespace = "")]
+    public class NVCAPIWaterPOI
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelreNix.DependencyServices
+{
+    public interface IAndroidMethods
+    {
+        void CloseApp();
+    }
+}

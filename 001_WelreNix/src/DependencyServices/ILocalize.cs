@@ -1,0 +1,9 @@
+using System.Globalization;
+
+namespace WelreNix.DependencyServices
+{
+    public interface ILocalize
+    {
+        CultureInfo GetCurrentCultureInfo();
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelreNix.DependencyServices
+{
+    public interface IMobileNetworkInfo
+    {
+        string Carrier();
+    }
+}

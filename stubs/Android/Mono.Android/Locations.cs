@@ -1,0 +1,15 @@
+// Stand-in for Mono.Android: Android.Locations (a location manager with no fix).
+namespace Android.Locations
+{
+	public class Location : Java.Lang.Object
+	{
+	}
+
+	public class LocationManager : Java.Lang.Object
+	{
+		public Location GetLastKnownLocation(string provider)
+		{
+			return null;
+		}
+	}
+}
