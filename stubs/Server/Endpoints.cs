@@ -10,8 +10,9 @@ namespace WelreNix.Server
     public partial class NavCenterServer
     {
         // The format of NavCenterCore.Utils DateTime.GetInHUISOFormat().
-        static readonly string[] DateFormats = { "yyyy-MM-ddTHH:mm:ss" };
+        const string DateFormat = "yyyy-MM-ddTHH:mm:ss";
 
+        // One entry per type the details pages look up; 5 is the fuel level the unit has (3 %, else 2 l).
         static readonly int[] CurrentDataPointTypes = { 1, 4, 1040, 0, 5, 39, 40, 43, 44, 45 };
 
         Answer Dispatch(Request r)
@@ -124,7 +125,7 @@ namespace WelreNix.Server
 
         static DateTime Date(Request r, string name)
         {
-            if (!DateTime.TryParseExact(Text(r, name), DateFormats, CultureInfo.InvariantCulture, DateTimeStyles.None, out var value))
+            if (!DateTime.TryParseExact(Text(r, name), DateFormat, CultureInfo.InvariantCulture, DateTimeStyles.None, out var value))
             {
                 throw new HttpError(400, $"bad {name}");
             }

@@ -1,5 +1,9 @@
 using System;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using WelreNix.Server;
+using Xamarin.Forms;
 using WelreNix.Example;
 using Xunit;
 
@@ -12,6 +16,7 @@ namespace WelreNix.Tests
 	{
 		public readonly string Folder = Directory.CreateTempSubdirectory("welrenix-").FullName;
 		public DeviceHost Host { get; private set; }
+		public NavCenterServer Server { get; private set; }
 
 		public AppSession()
 		{
@@ -24,6 +29,20 @@ namespace WelreNix.Tests
 			return Host.Show();
 		}
 
+		// The server replacement on a free loopback port, with its own copy of the data; gives its URL.
+		public string StartServer()
+		{
+			var data = Path.Combine(Folder, "data.xml");
+			File.Copy(Path.Combine(AppContext.BaseDirectory, "data.xml"), data);
+			var probe = new TcpListener(IPAddress.Loopback, 0);
+			probe.Start();
+			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+			probe.Stop();
+			Server = new NavCenterServer(port, data);
+			Server.Start();
+			return Server.BaseAddress;
+		}
+
 		public string Run(params string[] commands)
 		{
 			string screen = null;
@@ -34,6 +53,8 @@ namespace WelreNix.Tests
 
 		public virtual void Dispose()
 		{
+			Host?.Loop.Send(_ => Application.Current?.SendSleep(), null);
+			Server?.Dispose();
 			Directory.Delete(Folder, true);
 		}
 	}
