@@ -1,5 +1,5 @@
 // The Android host's part: starts MainActivity, then takes one command a line from standard input
-// (tap TEXT, type PLACEHOLDER TEXT, toggle TEXT, pick TEXT, back, yes, no, wait MS, show, quit)
+// (tap TEXT, tap TEXT @ ROWTEXT, type PLACEHOLDER TEXT, toggle TEXT, pick TEXT, slide VALUE, pull, back, yes, no, wait MS, show, renderers, quit)
 // and prints the current page after each.
 using System;
 

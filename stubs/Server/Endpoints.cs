@@ -277,14 +277,14 @@ namespace WelreNix.Server
                 var dayStops = new List<NVCAPIDayStops>();
                 foreach (var day in Between(unit.Track, from, to).GroupBy(p => p.Date.Date))
                 {
-                    dayStops.Add(DayStops(unit, day.Key, day.ToList()));
+                    dayStops.Add(DayStops(unit, day.Key, day.ToList(), Data.Drivers));
                 }
                 result.Add(new NVCAPIStopsByDay(unit.Unit, dayStops));
             }
             return Body(result);
         }
 
-        static NVCAPIDayStops DayStops(ServerUnit unit, DateTime day, List<NVCAPITrackPosition> positions)
+        static NVCAPIDayStops DayStops(ServerUnit unit, DateTime day, List<NVCAPITrackPosition> positions, List<NVCAPIDriver> drivers)
         {
             Func<DateTime, double> distanceAt = at => PathLength(positions.Where(p => p.Date <= at).ToList());
             Func<NVCAPITrackPosition, NVCAPIParking> parkingAt = p =>
@@ -339,6 +339,19 @@ namespace WelreNix.Server
                     crossing.FromDate = previous.Date;
                     stops.BorderCrossings.Add(crossing);
                 }
+            }
+
+            foreach (var activity in unit.DriverActivities.Where(a => a.Date.Date == day).OrderBy(a => a.Date))
+            {
+                var at = positions.LastOrDefault(p => p.Date <= activity.Date) ?? positions.First();
+                stops.DriverActivities.Add(LogPoint(new NVCAPIDriverActivity
+                {
+                    DriverLog_id = activity.DriverLog_id,
+                    Date = activity.Date,
+                    Driver_id = activity.Driver_id,
+                    Driver = drivers.FirstOrDefault(d => d.Id == activity.Driver_id),
+                    ActivityType = activity.ActivityType,
+                }, at, activity.Date, distanceAt, unit));
             }
             return stops;
         }

@@ -41,6 +41,7 @@ namespace WelreNix.Server
         [DataMember] public List<NVCAPIParking> Parkings;
         [DataMember] public NVCAPIUnitAlertInfo AlertInfo;
         [DataMember] public List<NVCAPIDataPoints> DataPoints;
+        [DataMember] public List<NVCAPIDriverActivity> DriverActivities;
         [DataMember] public List<NVCAPIOdeometerValue> OdometerValues;
         [DataMember] public List<NVCAPIMobileParking> MobileParkings;
         [DataMember] public bool Blockable;
@@ -101,6 +102,10 @@ namespace WelreNix.Server
                 foreach (var p in unit.DataPoints.SelectMany(d => d.Points))
                 {
                     p.Date = shift(p.Date);
+                }
+                foreach (var a in unit.DriverActivities)
+                {
+                    a.Date = shift(a.Date);
                 }
                 foreach (var o in unit.OdometerValues)
                 {

@@ -51,6 +51,13 @@ namespace WelreNix.Tests
 			return screen;
 		}
 
+		// Logs in on the login page against the server replacement; gives the screen after LOG IN.
+		public string LogIn(string user, string password)
+		{
+			return Run("type " + AppResources.UserName + " " + user, "type " + AppResources.Password + " " + password,
+				"type " + AppResources.PrivateServer + " " + Server.BaseAddress, "tap " + AppResources.LoginText.ToUpper());
+		}
+
 		public virtual void Dispose()
 		{
 			Host?.Loop.Send(_ => Application.Current?.SendSleep(), null);

@@ -1,5 +1,7 @@
-// Stand-in for Xamarin.Firebase.Iid: FirebaseInstanceId.Instance.Token (one token per run of the app).
+// Stand-in for Xamarin.Firebase.Iid: FirebaseInstanceId.Instance.Token (one token per install of the app, kept in the
+// app's settings as Firebase keeps its instance id in the app's storage, so a restart gives the same token).
 using System;
+using Plugin.Settings;
 
 namespace Firebase.Iid
 {
@@ -7,6 +9,18 @@ namespace Firebase.Iid
 	{
 		public static FirebaseInstanceId Instance { get; } = new FirebaseInstanceId();
 
-		public string Token { get; } = Guid.NewGuid().ToString("N");
+		public string Token
+		{
+			get
+			{
+				var token = CrossSettings.Current.GetValueOrDefault("firebase_instance_token", string.Empty);
+				if (token.Length == 0)
+				{
+					token = Guid.NewGuid().ToString("N");
+					CrossSettings.Current.AddOrUpdateValue("firebase_instance_token", token);
+				}
+				return token;
+			}
+		}
 	}
 }

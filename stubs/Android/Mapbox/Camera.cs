@@ -1,5 +1,5 @@
 // Stand-in for Mapbox Android SDK: Com.Mapbox.Mapboxsdk.Camera (CameraPosition and its builder, CameraUpdateFactory);
-// a value the builder leaves unset keeps the map's current one.
+// a value the builder leaves unset keeps the map's current one; bounds with their padding fit a view 1000 px wide.
 using System;
 using Com.Mapbox.Mapboxsdk.Geometry;
 using Com.Mapbox.Mapboxsdk.Maps;
@@ -77,7 +77,7 @@ namespace Com.Mapbox.Mapboxsdk.Camera
 		{
 			return new CameraUpdate(current =>
 			{
-				var span = Math.Max(bounds.LatNorth - bounds.LatSouth, bounds.LonEast - bounds.LonWest);
+				var span = Math.Max(bounds.LatNorth - bounds.LatSouth, bounds.LonEast - bounds.LonWest) * (1 + 2 * padding / 1000.0);
 				return new CameraPosition(bounds.Center, span <= 0 ? current.Zoom : Math.Clamp(Math.Log2(360 / span), 0, 20));
 			});
 		}

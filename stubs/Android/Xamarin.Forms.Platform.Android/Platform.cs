@@ -1,5 +1,6 @@
 // Stand-in for Xamarin.Forms.Platform.Android: Platform, which creates the renderer exported for each view of a shown
-// page (OnElementChanged, then attached to the window) and disposes it when the page goes. GetRenderer is the host's way in.
+// page (OnElementChanged, then attached to the window), keeps it while the page stays in the navigation stack and disposes
+// it when the page goes. GetRenderer is the host's way in.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -50,6 +51,7 @@ namespace Xamarin.Forms.Platform.Android
 
 		static void OnPageAppearing(object sender, Page page)
 		{
+			RemoveGone();
 			foreach (var element in ElementsOf(page).ToList())
 			{
 				lock (shown)
@@ -67,8 +69,28 @@ namespace Xamarin.Forms.Platform.Android
 
 		static void OnPageDisappearing(object sender, Page page)
 		{
-			foreach (var element in ElementsOf(page).ToList())
+			RemoveGone();
+		}
+
+		static void RemoveGone()
+		{
+			List<VisualElement> gone;
+			lock (shown)
+				gone = shown.Keys.Where(element => !InStack(element)).ToList();
+			foreach (var element in gone)
 				Remove(element);
+		}
+
+		static bool InStack(Element element)
+		{
+			for (; element != null; element = element.Parent)
+			{
+				if (element is Application)
+					return true;
+				if (element is Page && element.Parent is NavigationPage && !((NavigationPage)element.Parent).Navigation.NavigationStack.Contains(element))
+					return false;
+			}
+			return false;
 		}
 
 		static void Remove(VisualElement element)

@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms.Platform.Android: IVisualElementRenderer, ViewRenderer (its element, property changes
-// passed on), LabelRenderer, ElementChangedEventArgs.
+// passed on, its native control), LabelRenderer, ElementChangedEventArgs.
 using System;
 using System.ComponentModel;
 using Android.Content;
@@ -54,6 +54,11 @@ namespace Xamarin.Forms.Platform.Android
 
 		protected virtual void OnElementChanged(ElementChangedEventArgs<TView> e)
 		{
+		}
+
+		protected void SetNativeControl(TNativeView control)
+		{
+			Control = control;
 		}
 
 		protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)

@@ -67,7 +67,7 @@ namespace Xamarin.Forms
 
 		public bool Focus()
 		{
-			if (!IsEnabled || !IsVisible)
+			if (!IsEnabled)
 				return false;
 			OnFocusRequested();
 			return true;

@@ -64,6 +64,19 @@ namespace WelreNix.Droid.Renderers
         {
         }
 
+        protected override void OnElementChanged(ElementChangedEventArgs<MapCatMapView> e)
+        {
+            base.OnElementChanged(e);
+            if (e.NewElement is null)
+            {
+                return;
+            }
+            _mapCatMapView = e.NewElement;
+            _fragment = new MapViewFragment(Context);
+            SetNativeControl(_fragment.MapView);
+            _fragment.MapView.GetMapAsync(this);
+        }
+
         /// <summary>
         /// Map ready callback
         /// </summary>
