@@ -16,16 +16,6 @@ namespace WelreNix.Tests
 		const string Open = "tap {f054} @ ABC-123";
 		const int AbcId = 101;
 
-		static AppSession LoggedIn(string user = "admin@example.com", string password = "admin123", Action<AppSession> before = null)
-		{
-			var app = new AppSession();
-			app.StartServer();
-			before?.Invoke(app);
-			app.Start();
-			app.LogIn(user, password);
-			return app;
-		}
-
 		static ServerUnit Abc(AppSession app)
 		{
 			return app.Server.Data.Units.First(u => u.Unit.UnitId == AbcId);
@@ -44,7 +34,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void OdometerSaveChecksTheInputAndTheServerWantsAGreaterValue()
 		{
-			using (var app = LoggedIn())
+			using (var app = AppSession.LoggedIn())
 			{
 				var screen = Details(app, "tap " + AppResources.Odometer);
 				Assert.Contains("[OdometerAdminPage]", screen);
@@ -69,7 +59,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void OdometerToolbarItemListsTheValuesOrSaysThereAreNone()
 		{
-			using (var app = LoggedIn())
+			using (var app = AppSession.LoggedIn())
 			{
 				var screen = Details(app, "tap " + AppResources.Odometer, "tap " + AppResources.OdometerValues);
 				Assert.Contains("[OdometerValuesPage]", screen);
@@ -86,7 +76,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void BlockAndUnblockPutTheStateOnTheServer()
 		{
-			using (var app = LoggedIn())
+			using (var app = AppSession.LoggedIn())
 			{
 				var screen = Details(app, "tap ic_more_vert_white.png", "pick " + AppResources.BlockUnit, "tap " + AppResources.Block);
 				Assert.Contains("[BlockUnitPage]", screen);
@@ -101,7 +91,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void BlockFailuresOfTheServerGiveTheirMessages()
 		{
-			using (var app = LoggedIn())
+			using (var app = AppSession.LoggedIn())
 			{
 				var block = "tap " + AppResources.Block;
 				Details(app, "tap ic_more_vert_white.png", "pick " + AppResources.BlockUnit);
@@ -110,7 +100,7 @@ namespace WelreNix.Tests
 				app.Server.Data.Units.Remove(Abc(app));
 				Assert.Contains(Dialog(AppResources.UnitNotFound), app.Run("yes", block));
 			}
-			using (var app = LoggedIn("dispatcher", "disp123"))
+			using (var app = AppSession.LoggedIn("dispatcher", "disp123"))
 			{
 				var screen = Details(app);
 				Assert.DoesNotContain(AppResources.DriverEdit, screen);
@@ -123,7 +113,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void BlockAnswersTheServerReplacementNeverGivesHaveTheirMessages()
 		{
-			using (var app = LoggedIn())
+			using (var app = AppSession.LoggedIn())
 			{
 				Details(app, "tap ic_more_vert_white.png", "pick " + AppResources.BlockUnit);
 				foreach (var answer in new[] { Tuple.Create(-1, AppResources.FailedBySMSSending), Tuple.Create(-2, AppResources.FailedBySMSFeatureIsMissing), Tuple.Create(7, AppResources.FailedByUnspecifiedError) })
@@ -176,7 +166,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void EditDriverAssignsTheChosenDriverOnTheServer()
 		{
-			using (var app = LoggedIn())
+			using (var app = AppSession.LoggedIn())
 			{
 				var screen = Details(app, "tap " + AppResources.DriverEdit);
 				Assert.Contains("combo: Kovács Péter {Kovács Péter, Nagy Anna, Szabó László, Tóth Eszter}", screen);
@@ -192,7 +182,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void EditDriverWithoutSelectionSendsNothing()
 		{
-			using (var app = LoggedIn(before: a => Abc(a).Unit.DriverId = 0))
+			using (var app = AppSession.LoggedIn(before: a => Abc(a).Unit.DriverId = 0))
 			{
 				var screen = Details(app, "tap " + AppResources.DriverEdit);
 				Assert.Contains("combo:  {", screen);
@@ -204,7 +194,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void NewDriverIsCheckedThenCreatedForTheUnit()
 		{
-			using (var app = LoggedIn())
+			using (var app = AppSession.LoggedIn())
 			{
 				var save = "tap " + AppResources.Save.ToUpper();
 				var screen = Details(app, "tap " + AppResources.DriverEdit, "tap add.png", save);
@@ -226,7 +216,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void ChangePasswordChecksEveryInput()
 		{
-			using (var app = LoggedIn())
+			using (var app = AppSession.LoggedIn())
 			{
 				var save = "tap " + AppResources.SaveNewPassword.ToUpper();
 				app.Run("tap " + AppResources.Settings, "tap " + AppResources.ChangePassword.ToUpper());
@@ -254,7 +244,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void ChangedPasswordIsKeptByServerAndSettings()
 		{
-			using (var app = LoggedIn())
+			using (var app = AppSession.LoggedIn())
 			{
 				var screen = app.Run("tap " + AppResources.Settings, "tap " + AppResources.ChangePassword.ToUpper(),
 					"type " + AppResources.CurrentPassword + " admin123", "type " + AppResources.NewPassword + " secret99",
@@ -272,7 +262,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void SettingsKeepTheSwitchesShowTheUserAndOpenTheirPages()
 		{
-			using (var app = LoggedIn())
+			using (var app = AppSession.LoggedIn())
 			{
 				var zoom = Settings.IntelligentZoomSettings;
 				var screen = app.Run("tap " + AppResources.Settings, "toggle " + AppResources.IntelligentZoom, "toggle " + AppResources.OrderByUnitLabel);
@@ -292,7 +282,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void AboutOpensTheSiteAndCallsOrMailsSupportAfterConfirmation()
 		{
-			using (var app = LoggedIn())
+			using (var app = AppSession.LoggedIn())
 			{
 				var menu = "tap ic_more_vert_white.png";
 				var screen = app.Run("tap " + AppResources.Settings, "tap " + AppResources.About.ToUpper(), "tap WEB");

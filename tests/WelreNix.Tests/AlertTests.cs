@@ -13,15 +13,6 @@ namespace WelreNix.Tests
 		const int AbcId = 101;
 		const int DefId = 102;
 
-		static AppSession Open()
-		{
-			var app = new AppSession();
-			app.StartServer();
-			app.Start();
-			app.LogIn("admin@example.com", "admin123");
-			return app;
-		}
-
 		static ServerUnit Unit(AppSession app, int id)
 		{
 			return app.Server.Data.Units.First(u => u.Unit.UnitId == id);
@@ -46,7 +37,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void AlertsButtonListsTheCurrentAlertsNewestFirst()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var screen = Alerts(app);
 
@@ -62,7 +53,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void AlertsButtonWithoutAlertsSaysThereAreNone()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				app.Server.Data.SmartAlerts.Clear();
 
@@ -76,7 +67,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void SearchFiltersAlertsByMessage()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Assert.DoesNotContain("search \"", Alerts(app));
 				var screen = app.Run("tap search.png", "type " + AppResources.AlertToFind + " def");
@@ -90,7 +81,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void PullToRefreshAsksTheServerAgainAndSaysWhenThereAreNone()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Alerts(app);
 				app.Server.Data.SmartAlerts.Add(new NVCAPISmartAlertLog { SmartAlertlog_id = 9, Unit_id = AbcId, Date_Time = DateTime.Now, Message = "ABC-123: towing", Lat = 47.5, Lon = 19.0 });
@@ -108,7 +99,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void RowTapOpensTheAlertOnTheMapWithItsMarker()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Alerts(app);
 				var screen = app.Run("tap DEF-456: alarm");
@@ -123,7 +114,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void AlertMapButtonsNavigateShareAndCallOrMailAfterConfirmation()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Alerts(app);
 				app.Run("tap DEF-456: alarm");
@@ -168,7 +159,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void OniOSRowTapOpensAlertMapPageWithThePinAndCallsWithoutConfirmation()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Alerts(app);
 				Device.RuntimePlatform = Device.iOS;
@@ -192,7 +183,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void SettingsAlertsListsUnitsAndShowsTheServersAlertStates()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var units = app.Run("tap " + AppResources.Settings, "tap " + AppResources.Alerts.ToUpper(), "tap search.png", "type " + AppResources.UnitToFind + " abc");
 				Assert.Contains("[UnitsPage]", units);
@@ -210,7 +201,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void CellsFollowTheVehicleAndDeviceType()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var can = SettingsOf(app, "ABC-123");
 				app.Run("back");
@@ -228,7 +219,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void DetailsPageAlertsButtonOpensTheUnitsAlertSettings()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				app.Run("tap DEF-456");
 				var screen = app.Run("tap " + AppResources.Alerts);
@@ -241,7 +232,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void EachToggleIsKeptByTheServerAndShownWhenReopened()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				SettingsOf(app, "ABC-123");
 				app.Run("toggle " + AppResources.IgnitionOff, "toggle " + AppResources.DoorOpen, "toggle " + AppResources.Jamming, "toggle " + AppResources.Panic);
@@ -261,7 +252,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void SpeedLimitNotANumberOrNotPositiveIsSavedAs30()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				SettingsOf(app, "ABC-123");
 				var speeding = Unit(app, AbcId).AlertInfo.SpeedingAlertInfo;
@@ -285,7 +276,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void GoaCodeIgnitionShowsMovementAndStand()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var screen = SettingsOf(app, "Balaton-7");
 
@@ -301,7 +292,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void ToggleWithoutTheServerShowsTheError()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				SettingsOf(app, "ABC-123");
 				app.Server.Dispose();

@@ -52,6 +52,17 @@ namespace WelreNix.Tests
 		}
 
 		// Logs in on the login page against the server replacement; gives the screen after LOG IN.
+		// A session with the server, the app started and the user logged in.
+		public static AppSession LoggedIn(string user = "admin@example.com", string password = "admin123", Action<AppSession> before = null)
+		{
+			var app = new AppSession();
+			app.StartServer();
+			before?.Invoke(app);
+			app.Start();
+			app.LogIn(user, password);
+			return app;
+		}
+
 		public string LogIn(string user, string password)
 		{
 			return Run("type " + AppResources.UserName + " " + user, "type " + AppResources.Password + " " + password,

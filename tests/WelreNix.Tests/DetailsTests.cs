@@ -18,15 +18,6 @@ namespace WelreNix.Tests
 		const string Menu = "tap ic_more_vert_white.png";
 		static readonly string[] Labels = { "ABC-123", "Balaton-7", "DEF-456", "GHI-789", "HA-SKY" };
 
-		static AppSession Open(string user = "admin@example.com", string password = "admin123")
-		{
-			var app = new AppSession();
-			app.StartServer();
-			app.Start();
-			app.LogIn(user, password);
-			return app;
-		}
-
 		static string Details(AppSession app, string label)
 		{
 			return app.Run(Positions, "tap {f054} @ " + label);
@@ -52,7 +43,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void PositionsListShowsOneRowPerUnitNewestFirst()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var screen = app.Run(Positions);
 
@@ -69,7 +60,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void PositionsAreOrderedByLabelWhenTheSettingIsOn()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				app.Run("tap " + AppResources.Settings, "toggle " + AppResources.OrderByUnitLabel, "back");
 
@@ -83,7 +74,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void InfoCircleFiltersTheRows()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				app.Run(Positions);
 
@@ -100,7 +91,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void SearchItemShowsTheBarWhoseTextFiltersTheRows()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var search = "search \"" + AppResources.UnitToFind + "\":";
 				Assert.DoesNotContain(search, app.Run(Positions));
@@ -120,7 +111,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void TimerRefreshesTheList()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				app.Run(Positions);
 				Unit(app, "DEF-456").OnlinePosition.Speed = 57;
@@ -136,7 +127,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void RowTapGoesBackToTheMapWithTheUnitSelected()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				app.Run(Positions);
 
@@ -151,7 +142,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void ArrowOpensTheUnitDetailsWithItsCells()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var screen = Details(app, "DEF-456");
 
@@ -168,7 +159,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void CellsFollowTheVehicleType()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var boat = Details(app, "Balaton-7");
 				app.Run("back", "back");
@@ -205,7 +196,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void TimerRefreshesTheDetails()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Details(app, "DEF-456");
 				Unit(app, "DEF-456").Unit.DriverName = "Kiss Éva";
@@ -220,7 +211,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void NavigationAndShareHandOnThePosition()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Details(app, "ABC-123");
 
@@ -234,7 +225,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void CallDriverConfirmsThenDials()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Details(app, "ABC-123");
 
@@ -248,7 +239,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void CallDriverWithoutValidNumberSaysSo()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Unit(app, "DEF-456").Unit.DriverPhone = "call me";
 				TimerTick(app);
@@ -264,7 +255,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void MailDriverConfirmsOrSaysTheAddressIsMissing()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Details(app, "ABC-123");
 				app.Run("tap " + AppResources.MailDriver);
@@ -279,7 +270,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void UnitUsePeriodsOpenTheUnitUsePageOrSayNoData()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Details(app, "ABC-123");
 				Assert.Contains("== ABC-123 " + AppResources.UnitUse.ToLower() + " [UnitUsePage]", app.Run("tap " + AppResources.Last30Days));
@@ -297,7 +288,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void ButtonsOpenTheUnitsPages()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Details(app, "DEF-456");
 				app.Run(Menu, "pick " + AppResources.BlockUnit);
@@ -317,7 +308,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void DriverButtonOnlyForAdminAndPowerUsers()
 		{
-			using (var app = Open("dispatcher", "disp123"))
+			using (var app = AppSession.LoggedIn("dispatcher", "disp123"))
 			{
 				var screen = Details(app, "DEF-456");
 
@@ -329,7 +320,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void ChartCellOpensTheChartAndTheCalendarChoosesADay()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Details(app, "ABC-123");
 				var screen = app.Run("tap RPM:");
@@ -350,7 +341,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void ChartCellWithoutDataSaysNoData()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Details(app, "GHI-789");
 
@@ -364,7 +355,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void IosDetailsPageShowsThePositionAndDialsWithoutConfirm()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				try
 				{

@@ -23,15 +23,6 @@ namespace WelreNix.Tests
 		const string Hasky = "marker \"HA-SKY | Pipistrel Velis\" at 47.369,18.565 icon resource 2131165311";
 		const string Def = "marker \"DEF-456 | Ford Transit\" at 47.4936,19.0536 icon resource 2131165278";
 
-		static AppSession Open()
-		{
-			var app = new AppSession();
-			app.StartServer();
-			app.Start();
-			app.LogIn("admin@example.com", "admin123");
-			return app;
-		}
-
 		static string Counts(int all, int on, int off, int problems)
 		{
 			return "(circle All, selected)\n  " + all + "\n(circle IgnitionOn)\n  " + on + "\n(circle IgnitionOff)\n  " + off + "\n(circle Problem)\n  " + problems + "\n";
@@ -56,7 +47,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void MainPageShowsCountsMarkersAndTheRefreshedDate()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var screen = app.Run("show");
 
@@ -72,7 +63,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void InfoCircleFiltersTheMarkersIsKeptAndATapOnTheSelectedOneZoomsToAll()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var screen = app.Run("tap circle IgnitionOn");
 
@@ -93,7 +84,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void TimerBringsTheChangedPositionAndCountsMarkersAndDateFollow()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var before = Settings.OnlinePositionRefreshDateSettings;
 				var abc = app.Server.Data.Units.First(u => u.Unit.Label == "ABC-123").OnlinePosition;
@@ -116,7 +107,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void BottomBarOpensAndClosesAndIsKept()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Assert.Contains("(bar closed)", app.Run("tap bar open"));
 				Assert.False(Settings.MainBarOpenSettings);
@@ -129,7 +120,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void MapTypeOffersTheSevenStylesKeepsThePickAndSetsItOnTheMap()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var screen = app.Run("tap " + AppResources.MapType);
 				Assert.Contains("<" + AppResources.Normal + "> <Topo> <" + AppResources.Hybrid + "> <" + AppResources.Light + "> <" + AppResources.Dark + "> <" + AppResources.Gray + "> <Voyager>", screen);
@@ -144,7 +135,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void PositionsAndSettingsButtonsOpenTheirPages()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				Assert.Contains("[OnlinePositionPage]", app.Run("tap " + AppResources.Positions));
 				Assert.Contains("[MainPageByMapCat]", app.Run("back"));
@@ -155,7 +146,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void MarkerInfoWindowOpensTheUnitDetailsAfterFetchingItsDataPoints()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var log = new StringWriter();
 				app.Server.Log = log;
@@ -170,7 +161,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void IosMainPageShowsPinsCountsFiltersAndTheCalloutOpensTheDetails()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				try
 				{

@@ -17,15 +17,6 @@ namespace WelreNix.Tests
 	{
 		static readonly DateTime Yesterday = DateTime.Today.AddDays(-1);
 
-		static AppSession Open()
-		{
-			var app = new AppSession();
-			app.StartServer();
-			app.Start();
-			app.LogIn("admin@example.com", "admin123");
-			return app;
-		}
-
 		static ServerUnit Abc(AppSession app)
 		{
 			return app.Server.Data.Units.First(u => u.Unit.UnitId == 101);
@@ -50,7 +41,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void Last30DaysShowsOneRowADayNewestFirstAndTheTotals()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var screen = UnitUse(app).Replace("\r", "");
 
@@ -65,7 +56,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void CalendarFetchesThirtyDaysOrTheWholeMonthWhenTheFirstIsPicked()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var unit = Abc(app);
 				foreach (var day in new[] { new DateTime(2025, 1, 31), new DateTime(2025, 2, 2) })
@@ -89,7 +80,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void DayTapOpensThatDaysDrivingLogWithTheDefaultEntries()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				var screen = DrivingLog(app).Replace("\r", "");
 
@@ -106,7 +97,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void DrivingLogShowsTheEntryTypesTheSettingsSwitchOn()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				app.Run("tap " + AppResources.Settings, "tap " + AppResources.DrivingLog.ToUpper());
 				foreach (var text in new[] { AppResources.Parkings, AppResources.IgnitionChange, AppResources.DigitChanges, AppResources.BorderCrossings, AppResources.DriverEvents })
@@ -155,7 +146,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void DrivingLogCalendarFetchesAnotherDayOrSaysThereIsNoData()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				DrivingLog(app);
 
@@ -173,7 +164,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void EntryTapOpensTheArchiveTrackAtThatEntryAndTheSliderMovesTheMarker()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				DrivingLog(app);
 				var track = Abc(app).Track.Where(p => p.Date.Date == Yesterday).ToList();
@@ -193,7 +184,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void OniOSEntryTapOpensArchiveTrackPageWithThePinThatTheSliderMoves()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				DrivingLog(app);
 				Device.RuntimePlatform = Device.iOS;
@@ -216,7 +207,7 @@ namespace WelreNix.Tests
 		[Fact]
 		public void DrivingLogSettingsKeepTheSwitchesAndResetPutsBackTheDefaults()
 		{
-			using (var app = Open())
+			using (var app = AppSession.LoggedIn())
 			{
 				app.Run("tap " + AppResources.Settings, "tap " + AppResources.DrivingLog.ToUpper());
 				app.Run("toggle " + AppResources.Parkings, "toggle " + AppResources.BorderCrossings, "back");

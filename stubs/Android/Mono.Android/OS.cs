@@ -16,11 +16,6 @@ namespace Android.OS
 		{
 			return _values.TryGetValue(key, out var value) ? value : null;
 		}
-
-		public void PutString(string key, string value)
-		{
-			_values[key] = value;
-		}
 	}
 
 	public enum BuildVersionCodes

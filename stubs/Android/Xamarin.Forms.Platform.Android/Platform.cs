@@ -1,5 +1,5 @@
 // Stand-in for Xamarin.Forms.Platform.Android: Platform, which creates the renderer exported for each view of a shown
-// page (OnElementChanged, then attached to the window), keeps it while the page stays in the navigation stack and disposes
+// page and for each view added to it later (OnElementChanged, then attached to the window), keeps it while the page stays in the navigation stack and disposes
 // it when the page goes. GetRenderer is the host's way in.
 using System;
 using System.Collections.Generic;
@@ -52,7 +52,20 @@ namespace Xamarin.Forms.Platform.Android
 		static void OnPageAppearing(object sender, Page page)
 		{
 			RemoveGone();
-			foreach (var element in ElementsOf(page).ToList())
+			page.DescendantAdded -= OnDescendantAdded;
+			page.DescendantAdded += OnDescendantAdded;
+			Show(page);
+		}
+
+		static void OnDescendantAdded(object sender, ElementEventArgs e)
+		{
+			if (InStack(e.Element))
+				Show(e.Element);
+		}
+
+		static void Show(Element root)
+		{
+			foreach (var element in ElementsOf(root).ToList())
 			{
 				lock (shown)
 					if (shown.ContainsKey(element))

@@ -70,11 +70,6 @@ namespace Xamarin.Forms
 			RefreshCommand?.Execute(null);
 		}
 
-		public void EndRefresh()
-		{
-			IsRefreshing = false;
-		}
-
 		void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
 		{
 			var oldNotifier = oldValue as INotifyCollectionChanged;

@@ -29,7 +29,6 @@ namespace Xamarin.Forms
 		public double G { get; }
 		public double B { get; }
 		public double A { get; }
-		public bool IsDefault => _isDefault;
 
 		static double Clamp(double value) => Math.Min(1, Math.Max(0, value));
 

@@ -1,9 +1,17 @@
-// Stand-in for Xamarin.Forms: Element (parent/child tree, BindingContext flowing to children).
+// Stand-in for Xamarin.Forms: Element (parent/child tree, BindingContext flowing to children, DescendantAdded).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace Xamarin.Forms
 {
+	public class ElementEventArgs : EventArgs
+	{
+		public ElementEventArgs(Element element) { Element = element; }
+
+		public Element Element { get; }
+	}
+
 	public abstract class Element : BindableObject
 	{
 		Element _parent;
@@ -20,8 +28,12 @@ namespace Xamarin.Forms
 					SetInheritedBindingContext(this, value.BindingContext);
 				OnParentSet();
 				OnPropertyChanged(nameof(Parent));
+				for (var ancestor = value; ancestor != null; ancestor = ancestor.Parent)
+					ancestor.DescendantAdded?.Invoke(ancestor, new ElementEventArgs(this));
 			}
 		}
+
+		public event EventHandler<ElementEventArgs> DescendantAdded;
 
 		public virtual IEnumerable<Element> LogicalChildren => Enumerable.Empty<Element>();
 

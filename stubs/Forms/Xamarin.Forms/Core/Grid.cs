@@ -57,9 +57,6 @@ namespace Xamarin.Forms
 		public double ColumnSpacing { get { return (double)GetValue(ColumnSpacingProperty); } set { SetValue(ColumnSpacingProperty, value); } }
 
 		public static int GetRow(BindableObject bindable) => (int)bindable.GetValue(RowProperty);
-		public static int GetColumn(BindableObject bindable) => (int)bindable.GetValue(ColumnProperty);
-		public static int GetRowSpan(BindableObject bindable) => (int)bindable.GetValue(RowSpanProperty);
-		public static int GetColumnSpan(BindableObject bindable) => (int)bindable.GetValue(ColumnSpanProperty);
 		public static void SetRow(BindableObject bindable, int value) => bindable.SetValue(RowProperty, value);
 		public static void SetColumn(BindableObject bindable, int value) => bindable.SetValue(ColumnProperty, value);
 		public static void SetRowSpan(BindableObject bindable, int value) => bindable.SetValue(RowSpanProperty, value);
