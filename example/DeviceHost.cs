@@ -188,6 +188,8 @@ namespace WelreNix.Example
 		string Tap(string text)
 		{
 			var page = CurrentPage;
+			if (page == null)
+				return "nothing to tap: " + text;
 			var item = page.ToolbarItems.FirstOrDefault(t => t.Text == text || t.Icon?.File == text);
 			if (item != null)
 			{

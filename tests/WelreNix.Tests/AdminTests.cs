@@ -180,6 +180,15 @@ namespace WelreNix.Tests
 		}
 
 		[Fact]
+		public void EditDriverOfAUnitWithoutDriverNameShowsNoError()
+		{
+			using (var app = AppSession.LoggedIn(before: a => Abc(a).Unit.DriverName = null))
+			{
+				Assert.DoesNotContain("crash:", Details(app, "tap " + AppResources.DriverEdit));
+			}
+		}
+
+		[Fact]
 		public void EditDriverWithoutSelectionSendsNothing()
 		{
 			using (var app = AppSession.LoggedIn(before: a => Abc(a).Unit.DriverId = 0))

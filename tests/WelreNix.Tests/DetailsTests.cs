@@ -109,6 +109,19 @@ namespace WelreNix.Tests
 		}
 
 		[Fact]
+		public void HeadingJustWestOfNorthShowsNorth()
+		{
+			using (var app = AppSession.LoggedIn())
+			{
+				var screen = app.Run(Positions);
+				var row = screen.Substring(screen.IndexOf("  Balaton-7 [", StringComparison.Ordinal));
+
+				Assert.StartsWith(AppResources.Heading + ": " + AppResources.ShortNorth + "\n", row.Substring(row.IndexOf(AppResources.Heading + ": ", StringComparison.Ordinal)));
+				Assert.Equal(AppResources.North, new NVCAPIOnlinePosition { Heading = 357 }.HeadingString);
+			}
+		}
+
+		[Fact]
 		public void TimerRefreshesTheList()
 		{
 			using (var app = AppSession.LoggedIn())
@@ -191,6 +204,7 @@ namespace WelreNix.Tests
 			Assert.Same(selector.HorizontalSimpleTemplate, selector.SelectTemplate(cells[3], null));
 			Assert.Same(selector.TrendsTemplate, selector.SelectTemplate(cells[0], null));
 			Assert.Equal(4, PosDetailsCells.GetCellData(position, null).Count);
+			Assert.Equal(4, PosDetailsCells.GetCellData(position, new List<NVCAPIDataPoints>()).Count);
 		}
 
 		[Fact]
@@ -205,6 +219,24 @@ namespace WelreNix.Tests
 
 				Assert.Contains("[OnlinePosDetailsPageByMapCat]", screen);
 				Assert.Contains("  " + AppResources.DriverName + ":\n  Kiss Éva\n", screen);
+			}
+		}
+
+		[Fact]
+		public void DetailsOfAUnitWithoutAPositionYetShowNoErrorWhenItArrives()
+		{
+			using (var app = AppSession.LoggedIn())
+			{
+				app.Host.Loop.Send(_ =>
+				{
+					App.OnlineDataFetcher.OnlinePositions.RemoveAll(p => p.Unit.Label == "DEF-456");
+					Application.Current.MainPage.Navigation.PushAsync(new OnlinePosDetailsPageByMapCat(Unit(app, "DEF-456").Unit.UnitId, null));
+				}, null);
+
+				var screen = TimerTick(app);
+
+				Assert.Contains("[OnlinePosDetailsPageByMapCat]", screen);
+				Assert.DoesNotContain("crash:", screen);
 			}
 		}
 
@@ -370,11 +402,30 @@ namespace WelreNix.Tests
 					Assert.Contains("  " + AppResources.Driver + "\n", screen);
 					Assert.Contains("* open: tel:+36201234567", app.Run("tap " + AppResources.CallDriver));
 					Assert.Contains("[ChartPage]", app.Run("tap RPM:"));
+
+					app.Run("back");
+					app.Server.Data.Units.Remove(Unit(app, "ABC-123"));
+					TimerTick(app);
+					Assert.DoesNotContain("crash:", app.Run("tap " + AppResources.Alerts));
 				}
 				finally
 				{
 					Device.RuntimePlatform = Device.Android;
 				}
+			}
+		}
+
+		[Fact]
+		public void IosDetailsPageForAUnitWithoutAPositionOpensOnAndroidWithoutError()
+		{
+			using (var app = AppSession.LoggedIn())
+			{
+				app.Host.Loop.Send(_ => Application.Current.MainPage.Navigation.PushAsync(new OnlinePosDetailsPage(999, null)), null);
+
+				var screen = app.Run("show");
+
+				Assert.Contains("[OnlinePosDetailsPage]", screen);
+				Assert.DoesNotContain("crash:", screen);
 			}
 		}
 	}

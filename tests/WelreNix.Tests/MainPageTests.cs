@@ -33,7 +33,7 @@ namespace WelreNix.Tests
 			return "  " + AppResources.Refreshed + ": " + Settings.OnlinePositionRefreshDateSettings.ToLocalTime() + "\n";
 		}
 
-		static T Find<T>(Element element) where T : Element
+		internal static T Find<T>(Element element) where T : Element
 		{
 			return element as T ?? element.LogicalChildren.Select(Find<T>).FirstOrDefault(e => e != null);
 		}

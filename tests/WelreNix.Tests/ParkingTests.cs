@@ -2,7 +2,9 @@ using System;
 using System.Linq;
 using WelreNix.API;
 using WelreNix.Helpers;
+using WelreNix.DependencyServices;
 using WelreNix.Server;
+using Xamarin.Forms;
 using Xunit;
 
 namespace WelreNix.Tests
@@ -180,6 +182,8 @@ namespace WelreNix.Tests
 				Assert.Equal("1051", parking.ParkingZone.SMSCode);
 				Assert.Equal(Def(app).OnlinePosition.Lat, parking.Lat);
 				Assert.Contains(parking.ToString(), screen);
+				app.Host.Loop.Send(_ => MessagingCenter.Send((App)Application.Current, "OnSMSSendingCompleted", SMSSendingResult.Delivered), null);
+				Assert.DoesNotContain(AppResources.MobileParkingStartSMSFailed, app.Run("show"));
 			}
 		}
 

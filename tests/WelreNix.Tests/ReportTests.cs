@@ -5,6 +5,8 @@ using System.Linq;
 using NavCenterCore.Utils;
 using WelreNix.API;
 using WelreNix.Helpers;
+using WelreNix.MapCat;
+using WelreNix.Pages;
 using WelreNix.Server;
 using Xamarin.Forms;
 using Xunit;
@@ -141,6 +143,8 @@ namespace WelreNix.Tests
 			Assert.Equal("0,5,2", types(false, false, false, true, false));
 			Assert.Equal("0,6,2", types(false, false, false, false, true));
 			Assert.Equal("0,6,3,1,4,5,2", types(true, true, true, true, true));
+			var withoutParkings = new NVCAPIDayStops(day, at("05:00"), at("18:00"), null).DrivingLogEntriesForUI(true, false, false, false, false);
+			Assert.Equal(new[] { day.AddHours(5), day.AddHours(18) }, withoutParkings.Select(e => e.FromDate));
 		}
 
 		[Fact]
@@ -178,6 +182,36 @@ namespace WelreNix.Tests
 
 				var moved = app.Run("slide 2");
 				Assert.Contains("marker \"ABC-123\" at 47.488,18.636 icon resource 2131165311 [info window: " + Time(Yesterday, "06:12") + " | 83 km/h | 38.9 km]", moved);
+
+				app.Host.Loop.Send(_ => { var map = MainPageTests.Find<MapCatMapView>(app.Host.CurrentPage); map.Track = new NVCAPITrack(map.Track.Unit, map.Track.TrackPositions); }, null);
+				Assert.Single(app.Run("show").Split('\n'), l => l.Contains("polyline of"));
+				app.Run("back", "tap " + AppResources.Parking, "back");
+				Assert.Contains("[ArchiveTrackPageByMapCat]", app.Run("tap " + AppResources.Parking));
+			}
+		}
+
+		[Fact]
+		public void DrivingLogOrArchiveTrackWithoutDataOpensWithoutError()
+		{
+			using (var app = AppSession.LoggedIn())
+			{
+				var unit = Abc(app).Unit;
+				app.Host.Loop.Send(_ => Application.Current.MainPage.Navigation.PushAsync(new StopsByDayPage(null)), null);
+				Assert.DoesNotContain("crash:", app.Run("show"));
+
+				Device.RuntimePlatform = Device.iOS;
+				try
+				{
+					app.Host.Loop.Send(_ => Application.Current.MainPage.Navigation.PushAsync(new ArchiveTrackPage(new NVCAPITrack(unit, new List<NVCAPITrackPosition>()), false, Yesterday)), null);
+					var screen = app.Run("show");
+
+					Assert.Contains("[ArchiveTrackPage]", screen);
+					Assert.DoesNotContain("crash:", screen);
+				}
+				finally
+				{
+					Device.RuntimePlatform = Device.Android;
+				}
 			}
 		}
 

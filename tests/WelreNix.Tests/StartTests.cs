@@ -56,6 +56,9 @@ namespace WelreNix.Tests
 				app.Host.Loop.Send(_ => "Saved.".ToToast(ToastNotificationType.Success), null);
 
 				Assert.Contains("* toast: Saved.", app.Run("show"));
+				System.Threading.Tasks.Task<bool> shown = null;
+				app.Host.Loop.Send(_ => shown = DependencyService.Get<IToastNotifier>().Notify(ToastNotificationType.Info, "", "Done.", System.TimeSpan.FromSeconds(2)), null);
+				Assert.True(shown.Wait(1000) && shown.Result);
 			}
 		}
 
@@ -73,6 +76,9 @@ namespace WelreNix.Tests
 
 					Assert.Equal("hu-HU", ((CultureInfo)typeof(TranslateExtension).GetField("ci", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(translate)).Name);
 					Assert.Equal(AppResources.LoginText, translate.ProvideValue(null));
+					CultureInfo.CurrentCulture = new CultureInfo("sr-Latn-RS");
+					Assert.Equal("sr_RS_#Latn", Java.Util.Locale.Default.ToString());
+					Assert.Equal("sr-Latn-RS", DependencyService.Get<ILocalize>().GetCurrentCultureInfo().Name);
 				}
 				finally
 				{

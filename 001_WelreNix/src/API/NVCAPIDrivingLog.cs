@@ -40,10 +40,11 @@ namespace WelreNix.API
         public NVCAPIDayStops(DateTime day, NVCAPIParking first, NVCAPIParking last, List<NVCAPIParking> parkings) 
         {
             Day = day;
-            if (parkings == null)
-                return;
             DayFirstPosition = first;
             DayLastPosition = last;
+            Parkings = new List<NVCAPIParking>();
+            if (parkings == null)
+                return;
             Parkings = parkings;
         }
 
@@ -96,7 +97,7 @@ namespace WelreNix.API
             }
 
             // sort InnerLogPart by DateFrom and Date to
-            InnerLogPart = InnerLogPart.OrderBy(a => a.FromDate).OrderBy(a => a.ToDate).ToList();
+            InnerLogPart = InnerLogPart.OrderBy(a => a.FromDate).ThenBy(a => a.ToDate).ToList();
 
             // add Inner part of the log
             result.AddRange(InnerLogPart);

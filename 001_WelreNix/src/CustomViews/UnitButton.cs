@@ -6,7 +6,7 @@ namespace WelreNix.CustomViews
     {
 
         public static readonly BindableProperty UnitIdProperty =
-            BindableProperty.Create(nameof(UnitId), typeof(int), typeof(string), 0);
+            BindableProperty.Create(nameof(UnitId), typeof(int), typeof(UnitButton), 0);
 
         public int UnitId
         {

@@ -465,7 +465,7 @@ namespace WelreNix.Pages
                 return;
 
             _onlinePosition = App.OnlineDataFetcher.OnlinePositions.FirstOrDefault(o => o.Unit.UnitId == _unitId);
-            if (_onlinePosition == null)
+            if (_onlinePosition == null || _addressLabel == null)
                 return;
 
             _addressLabel.Text = _onlinePosition.AddressOrObject;
@@ -688,6 +688,8 @@ namespace WelreNix.Pages
                     { "Server", Settings.ServerURLSettings },
                     { "UserName", Settings.UserNameSettings },
                 });
+                UserDialogs.Instance.HideLoading();
+                await UserDialogs.Instance.AlertAsync(ex.Message);
                 return;
             }
             finally

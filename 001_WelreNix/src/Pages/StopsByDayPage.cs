@@ -273,10 +273,13 @@ namespace WelreNix.Pages
                         {"Server", Settings.ServerURLSettings },
                         {"UserName", Settings.UserNameSettings }
                     });
+                    UserDialogs.Instance.HideLoading();
+                    await UserDialogs.Instance.AlertAsync(ex.Message);
                 }
                 finally
                 {
                     UserDialogs.Instance.HideLoading();
+                    ((ListView)sender).SelectedItem = null;
                 }
             };
 
@@ -332,7 +335,7 @@ namespace WelreNix.Pages
             Analytics.TrackEvent("StopsByDayPage", new Dictionary<string, string> {
                     {"Server", Settings.ServerURLSettings },
                     {"UserName", Settings.UserNameSettings },
-                    {"Unit", _stopsByDay.Unit.Label }
+                    {"Unit", _stopsByDay?.Unit.Label }
             });
         }
 
@@ -410,6 +413,8 @@ namespace WelreNix.Pages
                         {"Server", Settings.ServerURLSettings },
                         {"UserName", Settings.UserNameSettings }
                     });
+                UserDialogs.Instance.HideLoading();
+                await UserDialogs.Instance.AlertAsync(ex.Message);
             }
             finally
             {

@@ -17,7 +17,7 @@ namespace WelreNix.Droid
 		public CultureInfo GetCurrentCultureInfo()
 		{
 			var androidLocale = Java.Util.Locale.Default;
-			var netLanguage = androidLocale.ToString().Replace("_", "-");  // turns pt_BR into pt-BR
+			var netLanguage = androidLocale.ToLanguageTag();  // pt-BR, sr-Latn-RS (ToString gives sr_RS_#Latn)
 			var ci = new CultureInfo(netLanguage);
 
 			return ci;

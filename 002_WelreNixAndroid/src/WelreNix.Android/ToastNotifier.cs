@@ -16,6 +16,7 @@ namespace WelreNix.Droid
             var tcs = new TaskCompletionSource<bool>();
 
             MakeText(CrossCurrentActivity.Current.Activity, description, ToastLength.Short).Show();
+            tcs.SetResult(true);
 
             return tcs.Task;
         }

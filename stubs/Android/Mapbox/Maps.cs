@@ -135,6 +135,12 @@ namespace Com.Mapbox.Mapboxsdk.Maps
 			return options.Polyline;
 		}
 
+		public void RemovePolyline(Polyline polyline)
+		{
+			lock (_polylines)
+				_polylines.Remove(polyline);
+		}
+
 		public void PerformInfoWindowClick(Marker marker)
 		{
 			InfoWindowClick?.Invoke(this, new InfoWindowClickEventArgs(true, marker));

@@ -264,9 +264,9 @@ namespace WelreNix.API
         public async Task<HttpResponseMessage> PutFuelingAsync(int unitId, DateTime date, double quantity, double price,
             double lat, double lon, string stationName, string brand, string city, int stationId, double odometerValue, string note)
         {
-            var requestURL = $"{BaseAddress}/fueling?unitid={unitId}&date={date.GetInHUISOFormat()}&quantity={quantity}&price={price}" +
+            var requestURL = $"{BaseAddress}/fueling?unitid={unitId}&date={date.GetInHUISOFormat()}&quantity={quantity.ToString(CultureInfo.InvariantCulture)}&price={price.ToString(CultureInfo.InvariantCulture)}" +
                 $"&lat={lat.ToString(CultureInfo.InvariantCulture)}&lon={lon.ToString(CultureInfo.InvariantCulture)}" +
-                $"&stationname={EscapeQueryValue(stationName)}&brand={EscapeQueryValue(brand)}&city={EscapeQueryValue(city)}&stationid={stationId}&odometervalue={odometerValue}&note={EscapeQueryValue(note)}" +
+                $"&stationname={EscapeQueryValue(stationName)}&brand={EscapeQueryValue(brand)}&city={EscapeQueryValue(city)}&stationid={stationId}&odometervalue={odometerValue.ToString(CultureInfo.InvariantCulture)}&note={EscapeQueryValue(note)}" +
                 $"&apikey={APIKey.Item1}";
 
             return await this.PutDataAsync(requestURL);

@@ -18,7 +18,14 @@ namespace NavCenterCore.Utils
                     await Task.Delay(dueTime, token);
                     while (!token.IsCancellationRequested)
                     {
-                        await callback();
+                        try
+                        {
+                            await callback();
+                        }
+                        catch (Exception ex) when (!(ex is OperationCanceledException))
+                        {
+                            Microsoft.AppCenter.Crashes.Crashes.TrackError(ex);
+                        }
                         await Task.Delay(period, token);
                     }
                 }

@@ -89,9 +89,9 @@ namespace WelreNix.Pages
                 Padding = new Thickness(0, 0, 0, 0),
                 RowDefinitions =
                 {
-                    new RowDefinition {Height = new GridLength (1, GridUnitType.Star)},
-                    new RowDefinition {Height = new GridLength(1, GridUnitType.Auto)},
-                    new RowDefinition {Height = new GridLength(1, GridUnitType.Star)}
+                    new RowDefinition {Height = new GridLength (1, GridUnitType.Auto)},
+                    new RowDefinition {Height = new GridLength(1, GridUnitType.Star)},
+                    new RowDefinition {Height = new GridLength(1, GridUnitType.Auto)}
                 }
             };
 

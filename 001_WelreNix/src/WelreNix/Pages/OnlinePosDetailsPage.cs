@@ -375,6 +375,7 @@ namespace WelreNix.Pages
             CommandButton alertsButton = new CommandButton(AppResources.Alerts, new Image{Source = "alert.png"});
             alertsButton.Tapped += async (object sender, EventArgs e) =>
             {
+                if (_onlinePosition == null) return;
                     await NavigateToAlertSettingsPage(_onlinePosition.Unit);
             };
 
@@ -411,6 +412,7 @@ namespace WelreNix.Pages
 		protected override void OnAppearing()
 		{
 			base.OnAppearing();
+			if (_map == null) return;
 
 			switch (Device.RuntimePlatform)
 			{
@@ -694,6 +696,8 @@ namespace WelreNix.Pages
             catch (Exception ex)
             {
                 Microsoft.AppCenter.Crashes.Crashes.TrackError(ex, new Dictionary<string, string> { { "Server", Settings.ServerURLSettings }, { "UserName", Settings.UserNameSettings } });
+                UserDialogs.Instance.HideLoading();
+                await UserDialogs.Instance.AlertAsync(ex.Message);
             }
             finally
             {

@@ -311,6 +311,7 @@ namespace WelreNix.Pages
           finally
           {
               UserDialogs.Instance.HideLoading();
+              ((ListView) sender).SelectedItem = null;
           }
       };
       #endregion
@@ -462,6 +463,8 @@ namespace WelreNix.Pages
                 {"Server", Settings.ServerURLSettings},
                 {"UserName", Settings.UserNameSettings}
             });
+            UserDialogs.Instance.HideLoading();
+            await UserDialogs.Instance.AlertAsync(err.Message);
         }
         finally
         {

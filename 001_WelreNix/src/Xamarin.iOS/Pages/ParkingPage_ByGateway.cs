@@ -305,9 +305,11 @@ namespace WelreNix.Pages
                 {
                     switch (smsSendResult) 
                     {
+                        case SMSSendingResult.Delivered:
+                            break;
+
                         case SMSSendingResult.Failed:
                         case SMSSendingResult.Canceled:
-                        case SMSSendingResult.Delivered:
                             {
                                 if (Device.RuntimePlatform == Device.Android) 
                                 {
@@ -371,7 +373,7 @@ namespace WelreNix.Pages
         {
             try
             {
-                MessagingCenter.Unsubscribe<UnitsPage>(this, "OnParkingUnitSelected");
+                MessagingCenter.Unsubscribe<UnitsPage, NVCAPIUnit>(this, "OnParkingUnitSelected");
             }
             catch (Exception ex)
             {
@@ -439,6 +441,7 @@ namespace WelreNix.Pages
                     { "Server", Settings.ServerURLSettings },
                     { "UserName", Settings.UserNameSettings }
                 });
+                await UserDialogs.Instance.AlertAsync(ex.Message);
             }      
         }
 

@@ -192,7 +192,7 @@ namespace WelreNix.Pages
                 Content = rootGrid
             };
 
-            Content = rootGrid;
+            Content = scrollView;
         }
 
         protected override async void OnAppearing()
@@ -216,6 +216,7 @@ namespace WelreNix.Pages
                     {"Server", Settings.ServerURLSettings },
                     {"UserName", Settings.UserNameSettings }
                 });
+                await UserDialogs.Instance.AlertAsync(ex.Message);
             }
         }
 

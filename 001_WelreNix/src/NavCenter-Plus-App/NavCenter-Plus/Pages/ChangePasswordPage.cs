@@ -108,6 +108,7 @@ namespace WelreNix.Pages
                     {
                         UserDialogs.Instance.HideLoading();
                         Analytics.TrackEvent("Change pwd failed", new Dictionary<string, string> { { "Server", Settings.ServerURLSettings }, { "UserName", Settings.UserNameSettings }  });
+                        await UserDialogs.Instance.AlertAsync(AppResources.ChangePwdFailed);
                         return;
                     }
 

@@ -105,7 +105,7 @@ namespace WelreNix.Pages {
 
             bool isRpmDataPointInCurrentDP = currentDataPoints == null ? false
                 : currentDataPoints.FirstOrDefault(d =>
-                        d.Type == ((int)PosDetailsCellData.PosDetailsType.RPMType)).Points.Any();
+                        d.Type == ((int)PosDetailsCellData.PosDetailsType.RPMType))?.Points.Any() == true;
 
             if (onlinePosition.HasRPM || isRpmDataPointInCurrentDP) {
                 cells.Add(new TrendsPosDetailsCellData {
@@ -150,7 +150,7 @@ namespace WelreNix.Pages {
 
             bool isEngineCoolantTempInDP = currentDataPoints != null ?
                                     currentDataPoints.FirstOrDefault(d =>
-                                            d.Type == ((int)PosDetailsCellData.PosDetailsType.EngineCoolantTemperature)).Points.Any()
+                                            d.Type == ((int)PosDetailsCellData.PosDetailsType.EngineCoolantTemperature))?.Points.Any() == true
                                                 : false;
 
             if (onlinePosition.HasEngineCoolantTemperature || isEngineCoolantTempInDP) {
@@ -167,7 +167,7 @@ namespace WelreNix.Pages {
 
             bool isEngineLoadInDP = currentDataPoints != null ?
                                     currentDataPoints.FirstOrDefault(d =>
-                                            d.Type == ((int)PosDetailsCellData.PosDetailsType.EngineLoad)).Points.Any()
+                                            d.Type == ((int)PosDetailsCellData.PosDetailsType.EngineLoad))?.Points.Any() == true
                                                 : false;
 
             if (onlinePosition.HasEngineLoad || isEngineLoadInDP) {

@@ -191,7 +191,7 @@ namespace WelreNix.Pages
 			_driverComboBox.DataSource = drivers;
 			_driverComboBox.DisplayMemberPath = "Name";
 
-			_unit = App.OnlineDataFetcher.OnlinePositions.FirstOrDefault(p => p.Unit.UnitId == _unit.UnitId).Unit;
+			_unit = App.OnlineDataFetcher.OnlinePositions.FirstOrDefault(p => p.Unit.UnitId == _unit.UnitId)?.Unit ?? _unit;
 
 			if (_unit.HasDriver)
 			{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using Microsoft.AppCenter.Analytics;
@@ -35,7 +36,7 @@ namespace WelreNix.Pages
 
             Padding = new Thickness(0);
 
-            _map = new WELNOLIOArchiveMap(MapSpan.FromCenterAndRadius(new Position(_track.TrackPositions[0].Lat, _track.TrackPositions[0].Lon), Distance.FromMiles(150)));
+            _map = new WELNOLIOArchiveMap(MapSpan.FromCenterAndRadius(new Position(_track.TrackPositions.FirstOrDefault()?.Lat ?? 0, _track.TrackPositions.FirstOrDefault()?.Lon ?? 0), Distance.FromMiles(150)));
             _map.AnimatedUpdates = _animatedMapUpdates;
              
             _map.MapType = (MapType)Settings.MapTypeSettings;

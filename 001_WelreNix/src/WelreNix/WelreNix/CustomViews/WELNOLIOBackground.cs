@@ -33,9 +33,11 @@ namespace WelreNix.CustomViews
 
             var secHalfTriangle = CreatePathOp(new Point[] { new Point(rect.Width, rect.Height / 2), new Point(rect.Width, rect.Height), new Point(rect.Width / 2, rect.Height) });
             var secHalfTriangleBrush = new SolidBrush(WELNOLIOColors.ColorWithTrancparency(WELNOLIOColors.DarkOrange, 0.9).ToNColor());
+            canvas.DrawPath(secHalfTriangle, null, secHalfTriangleBrush);
 
             var secsmallTriangle = CreatePathOp(new Point[] { new Point(rect.Width, rect.Height / 1.1), new Point(rect.Width, rect.Height), new Point(rect.Width / 1.1, rect.Height) });
             var secsmallTriangleBrush = new SolidBrush(Colors.White);
+            canvas.DrawPath(secsmallTriangle, null, secsmallTriangleBrush);
         }
     }
 }

@@ -273,6 +273,8 @@ namespace WelreNix.Pages
                                                  { "Server", Settings.ServerURLSettings },
                                                  { "UserName", Settings.UserNameSettings }
                                              });
+                UserDialogs.Instance.HideLoading();
+                await UserDialogs.Instance.AlertAsync(ex.Message);
             }
             finally
             {

@@ -56,6 +56,11 @@ namespace WelreNix.Droid.Renderers
         /// </summary>
         private ConcurrentDictionary<int, Tuple<NVCAPIOnlinePosition, long>> _onlinePosMarkers;
 
+        /// <summary>
+        /// marker of the shown alert
+        /// </summary>
+        private Marker _alertMarker;
+
         public MapCatMapViewRenderer(Context context) : base(context)
         {
         }
@@ -67,6 +72,12 @@ namespace WelreNix.Droid.Renderers
         protected override void OnElementChanged(ElementChangedEventArgs<MapCatMapView> e)
         {
             base.OnElementChanged(e);
+            if (e.OldElement is object)
+            {
+                e.OldElement.ZoomToAllOnlineMarkersEvent -= ZoomToAllOnlineMarkers;
+                e.OldElement.ZoomSelectToOnlineMarkerEvent -= ZoomSelectToOnlineMarker;
+                e.OldElement.MoveToTrackEvent -= MoveToArchiveTrack;
+            }
             if (e.NewElement is null)
             {
                 return;
@@ -237,7 +248,11 @@ namespace WelreNix.Droid.Renderers
                     return;
                 }
                 MarkerOptions markerOptions = CreateMarkerOptions(_mapCatMapView.Alert);
-                Marker marker = _nativeMap.AddMarker(markerOptions);
+                if (_alertMarker is object)
+                {
+                    _nativeMap.RemoveMarker(_alertMarker);
+                }
+                Marker marker = _alertMarker = _nativeMap.AddMarker(markerOptions);
                 _nativeMap.SelectMarker(marker);
 
                 CameraPosition position = new CameraPosition.Builder()
@@ -279,6 +294,10 @@ namespace WelreNix.Droid.Renderers
                 polylineOptions.Add(trackPositions.ToArray());
                 polylineOptions.Polyline.Width = 3f;
                 polylineOptions.Polyline.Color = 0x66FF0000;
+                foreach (Polyline oldPolyline in _nativeMap.Polylines)
+                {
+                    _nativeMap.RemovePolyline(oldPolyline);
+                }
                 _nativeMap.AddPolyline(polylineOptions);
             }catch(Exception ex)
             {
@@ -314,7 +333,7 @@ namespace WelreNix.Droid.Renderers
                     marker.Title = _mapCatMapView.Track.Unit.Label;
                     marker.Snippet = _mapCatMapView.ActiveArchiveTrackPos.DetailsLabel;
                     Icon icon = GetMarkerIconByIgnition(_mapCatMapView.ActiveArchiveTrackPos);
-                    if (icon.Bitmap != marker.Icon.Bitmap)
+                    if (icon is object && icon.Bitmap != marker.Icon.Bitmap)
                     {
                         marker.Icon = icon;
                     }
@@ -342,14 +361,14 @@ namespace WelreNix.Droid.Renderers
         /// </summary>
         private void RefreshOnlineMakers()
         {
+            if (_mapCatMapView.OnlineMarkersRefreshing)
+            {
+                return;
+            }
+
             try
             {
                 if (_nativeMap is null)
-                {
-                    return;
-                }
-
-                if (_mapCatMapView.OnlineMarkersRefreshing)
                 {
                     return;
                 }
@@ -581,7 +600,7 @@ namespace WelreNix.Droid.Renderers
                 {
                     return;
                 }
-                if(!_onlinePosMarkers.TryGetValue(e.OnlinePosition.Unit.UnitId,out var posWithMarker))
+                if(_onlinePosMarkers is null || !_onlinePosMarkers.TryGetValue(e.OnlinePosition.Unit.UnitId,out var posWithMarker))
                 {
                     Android.Util.Log.Debug("ZoomSelectToOnlineMarker", "posWithMarker null");
                     return;
@@ -590,6 +609,7 @@ namespace WelreNix.Droid.Renderers
                 if(marker is null)
                 {
                     Android.Util.Log.Debug("ZoomSelectToOnlineMarker", "marker null");
+                    return;
                 }
                 ZoomToMarker(e.OnlinePosition,e.Animate);
                 _nativeMap.SelectMarker(marker);
@@ -721,7 +741,15 @@ namespace WelreNix.Droid.Renderers
         {
             try
             {
+                if (_onlinePosMarkers is null)
+                {
+                    return;
+                }
                 var markerMatchOnlinePos = _onlinePosMarkers.FirstOrDefault(o => o.Value.Item2 == e.P0.Id);
+                if (markerMatchOnlinePos.Value is null)
+                {
+                    return;
+                }
                 _mapCatMapView.RaiseOnlinePosInfoWindowClickedEvent(markerMatchOnlinePos.Value.Item1);
             }catch(Exception ex)
             {

@@ -167,6 +167,11 @@ namespace WelreNix.API
                     throw new NullReferenceException("actualPositions");
                 }
 
+                if (!Helpers.Settings.LoggedInSettings)
+                {
+                    return;
+                }
+
                 Helpers.Settings.OnlinePositionsSettings = actualPositions.Item2;
                 Helpers.Settings.OnlinePositionRefreshDateSettings = DateTime.Now;
 

@@ -75,7 +75,7 @@ namespace WelreNix.API
         {
             get
             {
-                if (Heading >= 0 && Heading < 23)
+                if ((Heading >= 0 && Heading < 23) || (Heading >= 338 && Heading <= 360))
                 {
                     return AppResources.ShortNorth;
                 }
@@ -103,7 +103,7 @@ namespace WelreNix.API
                 {
                     return AppResources.ShortWest;
                 }
-                else if (Heading >= 293 && Heading <= 360)
+                else if (Heading >= 293 && Heading < 338)
                 {
                     return AppResources.ShortNorthWest;
                 }
@@ -115,7 +115,7 @@ namespace WelreNix.API
         {
             get
             {
-                if (Heading >= 0 && Heading < 23)
+                if ((Heading >= 0 && Heading < 23) || (Heading >= 338 && Heading <= 360))
                 {
                     return AppResources.North;
                 }
@@ -143,7 +143,7 @@ namespace WelreNix.API
                 {
                     return AppResources.West;
                 }
-                else if (Heading >= 293 && Heading <= 360)
+                else if (Heading >= 293 && Heading < 338)
                 {
                     return AppResources.NorthWest;
                 }
@@ -224,7 +224,7 @@ namespace WelreNix.API
         {
             get
             {
-                return (ExternalPower > 12.0 && ExternalPower < 16.0) || (ExternalPower > 16.0 && ExternalPower < 24.0);
+                return (ExternalPower > 12.0 && ExternalPower <= 16.0) || (ExternalPower > 16.0 && ExternalPower < 24.0);
             }
         }
 

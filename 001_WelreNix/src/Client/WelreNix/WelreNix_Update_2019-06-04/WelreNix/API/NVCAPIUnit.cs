@@ -52,7 +52,7 @@ namespace WelreNix.API
         {
             get
             {
-                return DriverName.Trim() != "Ismeretlen";
+                return !string.IsNullOrEmpty(DriverName) && DriverName.Trim() != "Ismeretlen";
             }
         }
 
