@@ -1,8 +1,8 @@
 using System;
 using System.Linq;
 using WelreNix.API;
-using WelreNix.Helpers;
 using WelreNix.DependencyServices;
+using WelreNix.Helpers;
 using WelreNix.Server;
 using Xamarin.Forms;
 using Xunit;

@@ -1,5 +1,7 @@
+using System;
 using System.Globalization;
 using System.Reflection;
+using System.Threading.Tasks;
 using Android.App;
 using Firebase.Iid;
 using WelreNix.DependencyServices;
@@ -56,8 +58,8 @@ namespace WelreNix.Tests
 				app.Host.Loop.Send(_ => "Saved.".ToToast(ToastNotificationType.Success), null);
 
 				Assert.Contains("* toast: Saved.", app.Run("show"));
-				System.Threading.Tasks.Task<bool> shown = null;
-				app.Host.Loop.Send(_ => shown = DependencyService.Get<IToastNotifier>().Notify(ToastNotificationType.Info, "", "Done.", System.TimeSpan.FromSeconds(2)), null);
+				Task<bool> shown = null;
+				app.Host.Loop.Send(_ => shown = DependencyService.Get<IToastNotifier>().Notify(ToastNotificationType.Info, "", "Done.", TimeSpan.FromSeconds(2)), null);
 				Assert.True(shown.Wait(1000) && shown.Result);
 			}
 		}
