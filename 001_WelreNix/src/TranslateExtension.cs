@@ -16,7 +16,7 @@ namespace WelreNix
         const string ResourceId = "WelreNix.AppResources";
         public TranslateExtension()
         {
-            if(Device.RuntimePlatform=="iOS" || Device.RuntimePlatform=="Android")
+            if(Device.RuntimePlatform==Device.iOS || Device.RuntimePlatform==Device.Android)
             {
                 ci = DependencyService.Get<ILocalize>().GetCurrentCultureInfo ();              
             }

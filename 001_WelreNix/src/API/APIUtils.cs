@@ -11,11 +11,11 @@ namespace WelreNix.API
         {
             switch (Device.RuntimePlatform)
             {
-                case "iOS":
+                case Device.iOS:
                     return new Tuple<string, string>("<IOS_API_KEY>", "<IOS_API_CODE>");
-                case "Android":
+                case Device.Android:
                     return new Tuple<string, string>("<ANDROID_API_KEY>", "<ANDROID_API_CODE>");
-                case "UWP":
+                case Device.UWP:
                     return new Tuple<string, string>("<UWP_API_KEY>", "<UWP_API_CODE>");
                 default:
                     throw new NotSupportedException("OS API key");

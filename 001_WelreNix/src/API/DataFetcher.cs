@@ -599,7 +599,7 @@ namespace WelreNix.API
         {
             var messageHandler = new HttpClientHandler();
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 messageHandler.ServerCertificateCustomValidationCallback = (message, cert, chain, errors) => { return errors == SslPolicyErrors.None; };
             }
@@ -616,7 +616,7 @@ namespace WelreNix.API
         {
             var messageHandler = new HttpClientHandler();
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 messageHandler.ServerCertificateCustomValidationCallback = (message, cert, chain, errors) => { return errors == SslPolicyErrors.None; };
             }
@@ -633,7 +633,7 @@ namespace WelreNix.API
         {
             var messageHandler = new HttpClientHandler();
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 messageHandler.ServerCertificateCustomValidationCallback = (message, cert, chain, errors) => { return errors == SslPolicyErrors.None; };
             }
@@ -654,7 +654,7 @@ namespace WelreNix.API
         {
             HttpClientHandler messageHandler = new HttpClientHandler();
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 messageHandler.ServerCertificateCustomValidationCallback = (message, cert, chain, errors) => { return errors == SslPolicyErrors.None; };
             }
@@ -691,7 +691,7 @@ namespace WelreNix.API
         {
             HttpClientHandler messageHandler = new HttpClientHandler();
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 messageHandler.ServerCertificateCustomValidationCallback = (message, cert, chain, errors) => { return errors == SslPolicyErrors.None; };
             }

@@ -7,13 +7,13 @@ namespace WelreNix.CustomViews
   {
     public readonly Label ParamLabel = new Label
     { 
-      FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+      FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
       FontAttributes = FontAttributes.Bold,
       HorizontalTextAlignment = TextAlignment.Start,
     };
     public readonly Label ValueLabel = new Label 
     { 
-      FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+      FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
       FontAttributes = FontAttributes.None,
       TextColor = WELNOLIOColors.DarkGrey,
       HorizontalTextAlignment = TextAlignment.Start,

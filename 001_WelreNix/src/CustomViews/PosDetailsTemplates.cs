@@ -14,7 +14,7 @@ namespace WelreNix.CustomViews
         var labelLabel = new Label
         {
           MaxLines = 1,
-          FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+          FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
           FontAttributes = FontAttributes.Bold,
           HorizontalTextAlignment = TextAlignment.Center,
           TextColor = _textColor,
@@ -24,7 +24,7 @@ namespace WelreNix.CustomViews
         var valueLabel = new Label
         {
           MaxLines = 1,
-          FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+          FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
           FontAttributes = FontAttributes.None,
           HorizontalTextAlignment = TextAlignment.Center,
           TextColor = _textColor,
@@ -64,7 +64,7 @@ namespace WelreNix.CustomViews
         var labelLabel = new Label
         {
           MaxLines = 1,
-          FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+          FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
           FontAttributes = FontAttributes.Bold,
           HorizontalTextAlignment = TextAlignment.Center,
           TextColor = _textColor,
@@ -74,7 +74,7 @@ namespace WelreNix.CustomViews
         var valueLabel = new Label
         {
           MaxLines = 1,
-          FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+          FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
           FontAttributes = FontAttributes.None,
           HorizontalTextAlignment = TextAlignment.Center,
           TextColor = _textColor,
@@ -117,7 +117,7 @@ namespace WelreNix.CustomViews
         var labelLabel = new Label
         {
           MaxLines = 1,
-          FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+          FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
           FontAttributes = FontAttributes.Bold,
           HorizontalTextAlignment = TextAlignment.Center,
           TextColor = _textColor,
@@ -127,7 +127,7 @@ namespace WelreNix.CustomViews
         var valueLabel = new Label
         {
           MaxLines = 1,
-          FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+          FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
           FontAttributes = FontAttributes.None,
           TextColor = _textColor,
           HorizontalTextAlignment = TextAlignment.Center,

@@ -14,7 +14,7 @@ namespace WelreNix.CustomViews
             ValueLabel = new Label
             {
                 Text = "",
-                FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+                FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
                 TextColor = WELNOLIOColors.DarkGrey,
                 BackgroundColor = Color.Transparent,
                 VerticalTextAlignment = TextAlignment.Start

@@ -8,13 +8,13 @@ namespace WelreNix.CustomViews
   {
     public readonly Label ParamLabel = new Label
     {
-      FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+      FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
       FontAttributes = FontAttributes.Bold,
       HorizontalTextAlignment = TextAlignment.Center,
     };
     public readonly Label ValueLabel = new Label
     {
-      FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+      FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
       FontAttributes = FontAttributes.None,
       HorizontalTextAlignment = TextAlignment.Center,
     };

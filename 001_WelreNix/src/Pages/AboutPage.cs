@@ -100,7 +100,7 @@ namespace WelreNix.Pages
 
         async System.Threading.Tasks.Task CallSupport()
         {
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 bool agree = await Acr.UserDialogs.UserDialogs.Instance.ConfirmAsync(AppResources.SurePhoneCall, "VelriZa Plus", AppResources.Yes, AppResources.No);
                 if (!agree)

@@ -155,7 +155,7 @@ namespace WelreNix.Pages
                 return;
             }
 
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 bool agree = await Acr.UserDialogs.UserDialogs.Instance.ConfirmAsync(AppResources.SurePhoneCall, "VelriZa Plus", AppResources.Yes, AppResources.No);
                 if (!agree)

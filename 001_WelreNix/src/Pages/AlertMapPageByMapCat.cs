@@ -55,7 +55,7 @@ namespace WelreNix.Pages
 
             Label message = new Label
             {
-                FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+                FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
                 FontAttributes = FontAttributes.None,
                 HorizontalTextAlignment = TextAlignment.Start,
                 BackgroundColor = Color.Transparent,

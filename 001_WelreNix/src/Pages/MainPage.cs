@@ -37,16 +37,16 @@ namespace WelreNix.Pages
 
             public MainPage ()
                   {
-                  TOPBARHEIGHT = Device.RuntimePlatform == "iOS" ? 86 : 60;
+                  TOPBARHEIGHT = Device.RuntimePlatform == Device.iOS ? 86 : 60;
                   NavigationPage.SetBackButtonTitle (this, string.Empty);
 
                   switch (Device.RuntimePlatform)
                         {
-                        case "iOS":
+                        case Device.iOS:
                               NavigationPage.SetHasBackButton (this, false);
                               NavigationPage.SetHasNavigationBar (this, false);
                               break;
-                        case "Android":
+                        case Device.Android:
                               Title = "NavCenter Plus";
                               NavigationPage.SetHasBackButton (this, false);
                               NavigationPage.SetHasNavigationBar (this, true);
@@ -58,7 +58,7 @@ namespace WelreNix.Pages
 
 
                   #region topbar
-                  _topBar = new PosSummaryBar (Device.RuntimePlatform == "iOS");
+                  _topBar = new PosSummaryBar (Device.RuntimePlatform == Device.iOS);
                   _topBar.SelectedInfoCircleChangedByUser += async (s, e) =>
                   {
                   try
@@ -99,7 +99,7 @@ namespace WelreNix.Pages
 
                   switch (Device.RuntimePlatform)
                         {
-                        case "iOS":
+                        case Device.iOS:
                               Device.BeginInvokeOnMainThread (UpdateUIByOnlineData);
                               MessagingCenter.Subscribe<OnlineDataFetcher> (this, "OnOnlinePositionsRefreshed", sender =>
                             {
@@ -114,7 +114,7 @@ namespace WelreNix.Pages
                             });
 
                               break;
-                        case "Android":
+                        case Device.Android:
                               _map.OnMapReady += (mapsender, e) =>
                             {
                             Device.BeginInvokeOnMainThread (UpdateUIByOnlineData);
@@ -387,7 +387,7 @@ namespace WelreNix.Pages
 
                   MessagingCenter.Subscribe<App> (this, "DeviceRotated", sender =>
                     {
-                    if (Device.RuntimePlatform != "iOS")
+                    if (Device.RuntimePlatform != Device.iOS)
                           return;
 
                     foreach (var infoCircle in _topBar.InfoCircles)
@@ -475,7 +475,7 @@ namespace WelreNix.Pages
 
                         _map.FirePinRefreshBegin ();
 
-                        if (Device.RuntimePlatform != "Android")
+                        if (Device.RuntimePlatform != Device.Android)
                               _map.Pins.Clear ();
 
                         var navCenterPins = new List<NavCenterOnlinePin> ();
@@ -499,7 +499,7 @@ namespace WelreNix.Pages
                               };
                               _map.NavCenterPins.Add (newPin);
 
-                              if (Device.RuntimePlatform != "Android")
+                              if (Device.RuntimePlatform != Device.Android)
                                     _map.Pins.Add (newPin.Pin);
                               }
 
@@ -534,7 +534,7 @@ namespace WelreNix.Pages
 
             protected override bool OnBackButtonPressed ()
                   {
-                  if (Device.RuntimePlatform == "Android")
+                  if (Device.RuntimePlatform == Device.Android)
                         DependencyService.Get<IAndroidMethods> (DependencyFetchTarget.GlobalInstance).CloseApp ();
 
                   return base.OnBackButtonPressed ();

@@ -65,7 +65,7 @@ namespace WelreNix.Pages
             });
 
             int rowHeight = Device.OnPlatform<int>(60, 0, 60);
-            bool hasUnevenRows = Device.RuntimePlatform == "Android";
+            bool hasUnevenRows = Device.RuntimePlatform == Device.Android;
             int firstColumnWidth = 6;
 
             _stopsByDayListView = new NoEmptyRowsListView
@@ -84,7 +84,7 @@ namespace WelreNix.Pages
                         new Label
                         {
                             Text = titleString,
-                            FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
+                            FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                             FontAttributes = FontAttributes.Bold
                         }
                     }
@@ -123,7 +123,7 @@ namespace WelreNix.Pages
                     var firstLabel = new Label
                     {
                         Margin = new Thickness(0, 0, 0, 0),
-                        FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+                        FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
                         FontAttributes = FontAttributes.Bold,
                         VerticalTextAlignment = TextAlignment.Center
                     };
@@ -136,15 +136,15 @@ namespace WelreNix.Pages
                     {
                         Padding = new Thickness(0, 0, 0, 0)
                     };
-                    distanceGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = Device.RuntimePlatform == "Android" ? new GridLength(90) : new GridLength(80) });
+                    distanceGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = Device.RuntimePlatform == Device.Android ? new GridLength(90) : new GridLength(80) });
                     distanceGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
-                    distanceGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = Device.RuntimePlatform == "Android" ? new GridLength(70) : new GridLength(50) });
+                    distanceGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = Device.RuntimePlatform == Device.Android ? new GridLength(70) : new GridLength(50) });
                     distanceGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
                     var distanceString = new Label
                     {
                         Margin = new Thickness(0, 0, 0, 0),
-                        FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+                        FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
                         FontAttributes = FontAttributes.Bold,
                         VerticalTextAlignment = TextAlignment.Center,
                         TextColor = WELNOLIOColors.DarkGrey
@@ -155,7 +155,7 @@ namespace WelreNix.Pages
                     var distanceValueString = new Label
                     {
                         Margin = new Thickness(0, 0, 0, 0),
-                        FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+                        FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
                         VerticalTextAlignment = TextAlignment.Center,
                         TextColor = WELNOLIOColors.DarkGrey
                     };
@@ -166,7 +166,7 @@ namespace WelreNix.Pages
                     var odometerString = new Label
                     {
                         Margin = new Thickness(0, 0, 0, 0),
-                        FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+                        FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
                         FontAttributes = FontAttributes.Bold,
                         VerticalTextAlignment = TextAlignment.Center,
                         TextColor = WELNOLIOColors.DarkGrey
@@ -177,7 +177,7 @@ namespace WelreNix.Pages
                     var odometerValueString = new Label
                     {
                         Margin = new Thickness(0, 0, 0, 0),
-                        FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
+                        FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
                         VerticalTextAlignment = TextAlignment.Center,
                         TextColor = WELNOLIOColors.DarkGrey
                     };
@@ -293,13 +293,13 @@ namespace WelreNix.Pages
                 IsVisible = false,
                 Visual = VisualMarker.Default
             };
-            if (Device.RuntimePlatform == "Android") {
+            if (Device.RuntimePlatform == Device.Android) {
                 _datePicker.Date = DateTime.Now.AddDays(1);
                 _datePicker.DateSelected += async (sender, e) => {
                 await DateSelected();
             };
             }
-            if (Device.RuntimePlatform == "iOS") {
+            if (Device.RuntimePlatform == Device.iOS) {
                 _datePicker.OKPressed += async (sender, e) => {
                 await DateSelected();
             };
@@ -317,7 +317,7 @@ namespace WelreNix.Pages
 
         async Task NavigateToTrackPage (DateTime trackPointDate, bool animatedMapUpdates)
         {
-            if (Device.RuntimePlatform == "Android")
+            if (Device.RuntimePlatform == Device.Android)
             {
                 var archiveTrackByMapCatPage = new ArchiveTrackPageByMapCat(_track, trackPointDate);
                 await Navigation.PushAsync(archiveTrackByMapCatPage, true);
@@ -389,7 +389,7 @@ namespace WelreNix.Pages
 
             var titleString = $"{Date.GetShortDateWithDayString(title.FromDate)}";
 
-            int firstColumnWidth = Device.RuntimePlatform == "Android" ? 5 : 7;
+            int firstColumnWidth = Device.RuntimePlatform == Device.Android ? 5 : 7;
 
                 _stopsByDayListView.ItemsSource = drivingLogEntries;
 
@@ -402,7 +402,7 @@ namespace WelreNix.Pages
                         new Label
                         {
                             Text = titleString,
-                            FontSize = Device.RuntimePlatform == "Android" ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
+                            FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Medium, typeof(Label)) : Device.GetNamedSize(NamedSize.Small, typeof(Label)),
                             FontAttributes = FontAttributes.Bold
                         }
                     }

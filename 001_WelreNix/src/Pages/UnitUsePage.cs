@@ -184,7 +184,7 @@ namespace WelreNix.Pages
 		      var lClock = new Label
 		      {
 			      Margin = new Thickness(0),
-			      FontSize = Device.RuntimePlatform == "Android"
+			      FontSize = Device.RuntimePlatform == Device.Android
 				      ? Device.GetNamedSize(NamedSize.Small, typeof(Label))
 				      : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
 			      FontAttributes = FontAttributes.Bold,
@@ -197,7 +197,7 @@ namespace WelreNix.Pages
 		      var clock = new Label
 		      {
 			      Margin = new Thickness(0),
-			      FontSize = Device.RuntimePlatform == "Android"
+			      FontSize = Device.RuntimePlatform == Device.Android
 				      ? Device.GetNamedSize(NamedSize.Small, typeof(Label))
 				      : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
 			      VerticalTextAlignment = TextAlignment.Center,

@@ -55,8 +55,8 @@ namespace WelreNix.Pages
                 });
 
             var rowHeight = Device.OnPlatform(100, 0, 100);
-            var hasUnevenRows = Device.RuntimePlatform == "Android";
-            var leadingColumnWidth = Device.RuntimePlatform == "Android" ? 8 : 10;
+            var hasUnevenRows = Device.RuntimePlatform == Device.Android;
+            var leadingColumnWidth = Device.RuntimePlatform == Device.Android ? 8 : 10;
 
             _unitListView = new NoEmptyRowsListView
             {

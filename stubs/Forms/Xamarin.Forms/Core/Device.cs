@@ -7,6 +7,7 @@ namespace Xamarin.Forms
 	{
 		public const string iOS = "iOS";
 		public const string Android = "Android";
+		public const string UWP = "UWP";
 
 		public static string RuntimePlatform { get; set; }
 
