@@ -63,10 +63,10 @@ namespace WelreNix.CustomViews
 
             canvas.DrawRectangle(rect, null, new SolidBrush(WELNOLIOColors.ColorWithTrancparency(WELNOLIOColors.BackgroundGrey, 0.95).ToNColor()));
 
-            var triangle1 = IsOpened ? CreateCloseTriangle(rect) : CreateOpenTriangle(rect);
-            var triangleBrush1 = new SolidBrush(Color.Gray.ToNColor());
+            var triangle = IsOpened ? CreateCloseTriangle(rect) : CreateOpenTriangle(rect);
+            var triangleBrush = new SolidBrush(Color.Gray.ToNColor());
 
-            canvas.DrawPath(triangle1, null, triangleBrush1);
+            canvas.DrawPath(triangle, null, triangleBrush);
 
         }
 

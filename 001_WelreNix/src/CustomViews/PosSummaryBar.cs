@@ -222,10 +222,10 @@ namespace WelreNix.CustomViews
         public override void Draw(ICanvas canvas, Rect rect)
         {
             base.Draw(canvas, rect);
-            canvas.DrawRectangle(rect, (Pen)null, new SolidBrush(WELNOLIOColors.ColorWithTrancparency(WELNOLIOColors.BackgroundGrey, 0.95).ToNColor()));
+            canvas.DrawRectangle(rect, null, new SolidBrush(WELNOLIOColors.ColorWithTrancparency(WELNOLIOColors.BackgroundGrey, 0.95).ToNColor()));
             if (Device.OS == TargetPlatform.iOS && TopBarLess)
             {
-                canvas.DrawRectangle(0, 0, rect.Width, 20, (Pen)null, new SolidBrush(WELNOLIOColors.LightGrey.ToNColor()));
+                canvas.DrawRectangle(0, 0, rect.Width, 20, null, new SolidBrush(WELNOLIOColors.LightGrey.ToNColor()));
             }
         }
     }

@@ -26,7 +26,7 @@ namespace WelreNix.CustomViews
         public override void Draw(ICanvas canvas, Rect rect)
         {
             base.Draw(canvas, rect);
-            canvas.DrawRectangle(rect, (Pen)null, new SolidBrush(WELNOLIOColors.ColorWithTrancparency(WELNOLIOColors.BackgroundGrey, 0.9).ToNColor()));
+            canvas.DrawRectangle(rect, null, new SolidBrush(WELNOLIOColors.ColorWithTrancparency(WELNOLIOColors.BackgroundGrey, 0.9).ToNColor()));
         }
 
     }

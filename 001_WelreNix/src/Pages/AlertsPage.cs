@@ -109,9 +109,7 @@ namespace WelreNix.Pages
 
                     grid.Children.Add(stackLayout, 1, 0);
 
-                    var viewCell = new ViewCell { View = grid };
-
-                    return viewCell;
+                    return new ViewCell { View = grid };
                 })
             };
             _alertsListView.RefreshCommand = new Command(async () => await RefreshAlerts(true));

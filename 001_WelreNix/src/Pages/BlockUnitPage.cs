@@ -37,7 +37,7 @@ namespace WelreNix.Pages
 
             var pos = App.OnlineDataFetcher.OnlinePositions.FirstOrDefault(p => p.Unit.UnitId == unitId);
 
-            var _unitLabelEntry = new Entry
+            var unitLabelEntry = new Entry
             {
                 HorizontalTextAlignment = TextAlignment.Center,
                 FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Entry)),
@@ -105,7 +105,7 @@ namespace WelreNix.Pages
                 }
             };
 
-            content.Children.Add(_unitLabelEntry, 0, 0);
+            content.Children.Add(unitLabelEntry, 0, 0);
             content.Children.Add(actionsGrid, 0, 2);
 
             Content = content;

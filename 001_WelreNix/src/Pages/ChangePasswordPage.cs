@@ -57,19 +57,19 @@ namespace WelreNix.Pages
                     (_currentPasswordEntry = new Entry
                         {
                             Placeholder = AppResources.CurrentPassword,
-                            Keyboard = Xamarin.Forms.Keyboard.Create(KeyboardFlags.None),
+                            Keyboard = Keyboard.Create(KeyboardFlags.None),
                             IsPassword = true
                         }),
                     (_newPasswordEntry = new Entry
                         {
                             Placeholder = AppResources.NewPassword,
-                            Keyboard = Xamarin.Forms.Keyboard.Create(KeyboardFlags.None),
+                            Keyboard = Keyboard.Create(KeyboardFlags.None),
                             IsPassword = true
                         }),
                     (_newPasswordAgainEntry = new Entry
                         {
                             Placeholder = AppResources.NewPasswordAgain,
-                            Keyboard = Xamarin.Forms.Keyboard.Create(KeyboardFlags.None),
+                            Keyboard = Keyboard.Create(KeyboardFlags.None),
                             IsPassword = true
                         })
                 }

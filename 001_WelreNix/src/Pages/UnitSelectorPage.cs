@@ -142,7 +142,7 @@ namespace WelreNix.Pages
                     Label driverEmailLabel = new Label
                     {
                         FontSize = Device.GetNamedSize(NamedSize.Medium, typeof(Label)),
-                        Text = $"{"E-mail"}:"
+                        Text = "E-mail:"
                     };
 
                     innerGrid.Children.Add(driverEmailLabel, 0, 3);
