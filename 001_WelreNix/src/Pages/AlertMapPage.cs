@@ -162,7 +162,7 @@ namespace WelreNix.Pages
                     return;
             }
 
-            Device.OpenUri(new System.Uri("tel:" + _unit.DriverPhone));
+            Device.OpenUri(new Uri("tel:" + _unit.DriverPhone));
         }
 
         async Task EmailDriver()
@@ -183,7 +183,7 @@ namespace WelreNix.Pages
             if (!agree)
                 return;
 
-            Device.OpenUri(new System.Uri("mailto:" + _unit.DriverEmail));
+            Device.OpenUri(new Uri("mailto:" + _unit.DriverEmail));
         }
 
         protected override void OnAppearing()

@@ -219,7 +219,7 @@ namespace WelreNix.Pages
                         Settings.UserTypeSettings = -1;
                         Settings.ParkingUnitIdSettings = 0;
                         Settings.NetworkCodeSettings = "0";
-                        Settings.SelectedInfoCircleTypeSettings = 1;
+                        Settings.SelectedInfoCircleTypeSettings = (int)InfoCircle.InfoCircleType.All;
 
                         await Navigation.PushAsync (new LoginPage ());
                         Navigation.RemovePage (this);
@@ -348,7 +348,7 @@ namespace WelreNix.Pages
                   layout.Children.Add (_topBar,
                         () => new Rectangle (0, 0, layout.Width, TOPBARHEIGHT));
                   layout.Children.Add (_bottomBar,
-                      () => new Rectangle (0, layout.Height - 135, layout.Width, 135));
+                      () => new Rectangle (0, layout.Height - BOTTOMBARHEIGHT, layout.Width, BOTTOMBARHEIGHT));
 
 
                   if (!Settings.MainBarOpenSettings)

@@ -127,7 +127,7 @@ namespace WelreNix.Pages
             textStack.Children.Add(_driverStack);
             textStack.Children.Add(_digitStack);
 
-            Frame _locationDetailsFrame = new Frame
+            Frame locationDetailsFrame = new Frame
             {
                 Padding = new Thickness(5.0d),
                 Margin = new Thickness(10.0, 5.0) ,
@@ -135,7 +135,7 @@ namespace WelreNix.Pages
                 BorderColor = Color.Silver
             };
 
-            SfExpander _mapExpander = new SfExpander
+            SfExpander mapExpander = new SfExpander
             {
                 Margin = new Thickness(10.0, 0),
                 Header = new Label
@@ -146,17 +146,17 @@ namespace WelreNix.Pages
                 Content = _map
             };
 
-            _mapExpander.Collapsed += (s, e) =>
+            mapExpander.Collapsed += (s, e) =>
             {
                 Settings.DetailsMapExpandedSettings = false;
             };
 
-            _mapExpander.Expanded += (s, e) =>
+            mapExpander.Expanded += (s, e) =>
             {
                 Settings.DetailsMapExpandedSettings = true;
             };
 
-            panelLayout.Children.Add(_locationDetailsFrame, 0, 0);
+            panelLayout.Children.Add(locationDetailsFrame, 0, 0);
             panelLayout.Children.Add(_posDetailsListView, 0, 1);
             panelLayout.Children.Add(buttonScroll, 0, 2);
 
@@ -164,7 +164,7 @@ namespace WelreNix.Pages
             {
                 Children =
                 {
-                	_mapExpander,
+                	mapExpander,
                     panelLayout
                 }
             };
@@ -196,9 +196,9 @@ namespace WelreNix.Pages
 
                     DataFetcher myDataFetcher = new DataFetcher(Settings.UserNameSettings, Settings.PasswordSettings, APIUtils.GetServerURL(Settings.ServerURLSettings), APIUtils.GetAPIKey());
                     int elementCode = (int) selectedOnlinePosDetailsCellData.DataType;
-                    if (elementCode == 2 || elementCode == 3)
+                    if (elementCode == (int)PosDetailsCellData.PosDetailsType.FuelLevelLiterType || elementCode == (int)PosDetailsCellData.PosDetailsType.FuelLevelPercentType)
                     {
-                        elementCode = 5;
+                        elementCode = (int)PosDetailsCellData.PosDetailsType.Fuel;
                     }
                     NVCAPIDataPoints dataPoint = await myDataFetcher.GetCurrentDataPointsAsync(_unitId, 75, elementCode);
 
@@ -262,8 +262,8 @@ namespace WelreNix.Pages
                 buttonGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(80, GridUnitType.Absolute) });
             }
 
-            CommandButton lastMonthButton = new CommandButton(AppResources.Last30Days, new Image{Source = "lately.png"});
-            lastMonthButton.Tapped += async (s, e) =>
+            CommandButton last30DaysButton = new CommandButton(AppResources.Last30Days, new Image{Source = "lately.png"});
+            last30DaysButton.Tapped += async (s, e) =>
             {
                 try
                 {
@@ -379,7 +379,7 @@ namespace WelreNix.Pages
                     await NavigateToAlertSettingsPage(_onlinePosition.Unit);
             };
 
-            buttonGrid.Children.Add(lastMonthButton, 0, 0);
+            buttonGrid.Children.Add(last30DaysButton, 0, 0);
             buttonGrid.Children.Add(navigateButton, 1, 0);
             buttonGrid.Children.Add(parkingButton, 2, 0);
             buttonGrid.Children.Add(shareButton, 3, 0);
@@ -566,8 +566,8 @@ namespace WelreNix.Pages
                 }
                 else if (action == AppResources.BlockUnit)
                 {
-                    BlockUnitPage cp = new BlockUnitPage(_unitId);
-                    await Navigation.PushAsync(cp);
+                    BlockUnitPage blockUnitPage = new BlockUnitPage(_unitId);
+                    await Navigation.PushAsync(blockUnitPage);
                     return;
                 }
                 else return;

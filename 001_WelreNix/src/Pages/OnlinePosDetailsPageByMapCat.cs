@@ -183,8 +183,8 @@ namespace WelreNix.Pages
 
                     int paramType = (int)selectedOnlinePosDetailsCellData.DataType;
 
-                    if (paramType == 2 || paramType == 3)
-                        paramType = 5;
+                    if (paramType == (int)PosDetailsCellData.PosDetailsType.FuelLevelLiterType || paramType == (int)PosDetailsCellData.PosDetailsType.FuelLevelPercentType)
+                        paramType = (int)PosDetailsCellData.PosDetailsType.Fuel;
 
                     NVCAPIDataPoints currentDataPoints = await dataFetcher.GetCurrentDataPointsAsync(_unitId, 75, paramType);
                     if (currentDataPoints == null)
@@ -336,7 +336,7 @@ namespace WelreNix.Pages
                 if (_onlinePosition == null)
                     return;
 
-                IShare share = Xamarin.Forms.DependencyService.Get<IShare>();
+                IShare share = DependencyService.Get<IShare>();
                 await CrossShare.Current.Share(new ShareMessage
                 {
                     Title = "VelriZa",
