@@ -12,7 +12,7 @@ namespace WelreNix.API
     {
         public class CountryParser
         {
-            public static System.Collections.Generic.List<CountryWithID> CountriesWithID = new System.Collections.Generic.List<CountryWithID>
+            public static List<CountryWithID> CountriesWithID = new List<CountryWithID>
             {
                 new CountryWithID(1, "Albánia", "Albania", "AL"),
                 new CountryWithID(2, "Andorra", "Andorra", "AND"),

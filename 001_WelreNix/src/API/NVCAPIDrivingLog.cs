@@ -55,7 +55,7 @@ namespace WelreNix.API
                                                                        bool includeDriverActivities)
         {
             List<NVCAPIDrivingLogEntryForUI> result = new List<NVCAPIDrivingLogEntryForUI> { 
-                new NVCAPIDrivingLogEntryForUI(DayFirstPosition, 0) 
+                new NVCAPIDrivingLogEntryForUI(DayFirstPosition, (int)ParkingTypes.DailyFirst) 
             };
 
             // create the part of the log between DayFirst and DayLast, that contains data of mixed types and therefore has to be sorted
@@ -65,7 +65,7 @@ namespace WelreNix.API
             {
                 // add Parkings
                 foreach (NVCAPIParking park in Parkings)
-                    InnerLogPart.Add(new NVCAPIDrivingLogEntryForUI(park, 1));
+                    InnerLogPart.Add(new NVCAPIDrivingLogEntryForUI(park, (int)ParkingTypes.Parking));
             }
 
             if (includeIgnitionChanges  &&  IgnitionChanges != null)
@@ -103,7 +103,7 @@ namespace WelreNix.API
             result.AddRange(InnerLogPart);
 
 
-            result.Add(new NVCAPIDrivingLogEntryForUI(DayLastPosition, 2));
+            result.Add(new NVCAPIDrivingLogEntryForUI(DayLastPosition, (int)ParkingTypes.DailyLast));
             return result;
         }
     }

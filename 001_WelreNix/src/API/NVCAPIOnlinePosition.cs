@@ -98,16 +98,16 @@ namespace WelreNix.API
         {
             get
             {
-                NVCAPIIO io = IOList.FirstOrDefault(o => o.Type == NVCAPIIO.FuelLevelPercentType);
-                if (io != null)
+                NVCAPIIO fuelLevelPercent = IOList.FirstOrDefault(o => o.Type == NVCAPIIO.FuelLevelPercentType);
+                if (fuelLevelPercent != null)
                 {
-                    return String.Format("{0} %", io.Value);
+                    return String.Format("{0} %", fuelLevelPercent.Value);
                 }
 
-                NVCAPIIO io2 = IOList.FirstOrDefault(o => o.Type == NVCAPIIO.FuelLevelLiterType);
-                if (io2 != null)
+                NVCAPIIO fuelLevelLiter = IOList.FirstOrDefault(o => o.Type == NVCAPIIO.FuelLevelLiterType);
+                if (fuelLevelLiter != null)
                 {
-                    return String.Format("{0} l", io2.Value);
+                    return String.Format("{0} l", fuelLevelLiter.Value);
                 }
 
                 return "N.A.";

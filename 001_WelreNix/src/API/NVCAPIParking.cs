@@ -177,8 +177,8 @@ namespace WelreNix.API
                         return String.Format("{0} | {1}", NavCenterCore.Utils.Date.GetAsHHMMSS(FromDate), TypeString);
                     case (int)ParkingTypes.Parking:
                         TimeSpan interval = ToDate-FromDate;
-                        String tempString = String.Format("{0}{1}", (int)interval.TotalHours, interval.ToString(@"\:mm\:ss"));
-                        return String.Format("{0} - {1} [{2}] | {3}", NavCenterCore.Utils.Date.GetAsHHMMSS(FromDate), NavCenterCore.Utils.Date.GetAsHHMMSS(ToDate), tempString, TypeString);
+                        String durationString = String.Format("{0}{1}", (int)interval.TotalHours, interval.ToString(@"\:mm\:ss"));
+                        return String.Format("{0} - {1} [{2}] | {3}", NavCenterCore.Utils.Date.GetAsHHMMSS(FromDate), NavCenterCore.Utils.Date.GetAsHHMMSS(ToDate), durationString, TypeString);
                     case (int)ParkingTypes.DailyLast:
                         return String.Format("{0} | {1}", NavCenterCore.Utils.Date.GetAsHHMMSS(FromDate), TypeString);
                     case (int)ParkingTypes.IgnitionChange:

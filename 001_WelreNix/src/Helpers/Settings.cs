@@ -130,7 +130,7 @@ namespace WelreNix.Helpers
 
         public static int SelectedInfoCircleTypeSettings
         {
-            get { return AppSettings.GetValueOrDefault("selected_info_circle_type", 1); }
+            get { return AppSettings.GetValueOrDefault("selected_info_circle_type", (int)CustomViews.InfoCircle.InfoCircleType.All); }
             set { AppSettings.AddOrUpdateValue("selected_info_circle_type", value); }
         }
 
