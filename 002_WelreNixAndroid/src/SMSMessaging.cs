@@ -54,19 +54,19 @@ namespace WelreNix.Droid
 
             switch ((int)this.ResultCode)
             {
-                case (int)global::Android.App.Result.Ok:
+                case (int)Result.Ok:
                     result = SMSSendingResult.Success;
                     break;
-                case 1:
+                case (int)SmsResultError.GenericFailure:
                     result = SMSSendingResult.GenericFailure;
                     break;
-                case 4:
+                case (int)SmsResultError.NoService:
                     result = SMSSendingResult.GenericFailure;
                     break;
-                case 3:
+                case (int)SmsResultError.NullPdu:
                     result = SMSSendingResult.GenericFailure;
                     break;
-                case 2:
+                case (int)SmsResultError.RadioOff:
                     result = SMSSendingResult.GenericFailure;
                     break;
                 default:

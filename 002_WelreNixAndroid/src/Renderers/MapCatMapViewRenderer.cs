@@ -178,8 +178,8 @@ namespace WelreNix.Droid.Renderers
             try
             {
                 LocationManager locationManager =
-                    (LocationManager)Context.GetSystemService("location");
-                Location loc = locationManager.GetLastKnownLocation("gps");
+                    (LocationManager)Context.GetSystemService(Context.LocationService);
+                Location loc = locationManager.GetLastKnownLocation(LocationManager.GpsProvider);
                 return true;
             }
             catch (Exception)
@@ -252,8 +252,8 @@ namespace WelreNix.Droid.Renderers
                 {
                     _nativeMap.RemoveMarker(_alertMarker);
                 }
-                Marker marker = _alertMarker = _nativeMap.AddMarker(markerOptions);
-                _nativeMap.SelectMarker(marker);
+                _alertMarker = _nativeMap.AddMarker(markerOptions);
+                _nativeMap.SelectMarker(_alertMarker);
 
                 CameraPosition position = new CameraPosition.Builder()
                             .Zoom(14)
@@ -431,7 +431,7 @@ namespace WelreNix.Droid.Renderers
                     Marker oldMarker = _nativeMap.Markers.FirstOrDefault(m => m.Id == markerToRemove.Value.Item2);
                     if (oldMarker is null)
                     {
-                        Android.Util.Log.Debug("markerToRemove", "marker null");
+                        Log.Debug("markerToRemove", "marker null");
                     }
                     _nativeMap.RemoveMarker(oldMarker);
                     _onlinePosMarkers.Remove(markerToRemove.Key, out var removedEntry);
@@ -497,7 +497,7 @@ namespace WelreNix.Droid.Renderers
         {
             MarkerOptions options = new MarkerOptions();
             options.SetPosition(new LatLng(alert.Lat, alert.Lon));
-            Icon icon = IconFactory.GetInstance(Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity).FromResource(2131165509);
+            Icon icon = IconFactory.GetInstance(CrossCurrentActivity.Current.Activity).FromResource(2131165509);
 
             if (!(icon is null))
             {
@@ -514,7 +514,7 @@ namespace WelreNix.Droid.Renderers
         {
             try
             {
-                IconFactory iconFactory = IconFactory.GetInstance(Plugin.CurrentActivity.CrossCurrentActivity.Current.Activity);
+                IconFactory iconFactory = IconFactory.GetInstance(CrossCurrentActivity.Current.Activity);
                 switch (position.Ignition)
                 {
                     case 0:
@@ -602,13 +602,13 @@ namespace WelreNix.Droid.Renderers
                 }
                 if(_onlinePosMarkers is null || !_onlinePosMarkers.TryGetValue(e.OnlinePosition.Unit.UnitId,out var posWithMarker))
                 {
-                    Android.Util.Log.Debug("ZoomSelectToOnlineMarker", "posWithMarker null");
+                    Log.Debug("ZoomSelectToOnlineMarker", "posWithMarker null");
                     return;
                 }
                 Marker marker = _nativeMap.Markers.FirstOrDefault(m => m.Id == posWithMarker.Item2);
                 if(marker is null)
                 {
-                    Android.Util.Log.Debug("ZoomSelectToOnlineMarker", "marker null");
+                    Log.Debug("ZoomSelectToOnlineMarker", "marker null");
                     return;
                 }
                 ZoomToMarker(e.OnlinePosition,e.Animate);

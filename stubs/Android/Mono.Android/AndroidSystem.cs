@@ -47,7 +47,7 @@ namespace Android.App
 					{
 						case Context.NotificationService: service = new NotificationManager(); break;
 						case Context.TelephonyService: service = new TelephonyManager(); break;
-						case "location": service = new LocationManager(); break;
+						case Context.LocationService: service = new LocationManager(); break;
 						default: return null;
 					}
 					services[name] = service;

@@ -8,6 +8,7 @@ namespace Android.Content
 	{
 		public const string NotificationService = "notification";
 		public const string TelephonyService = "phone";
+		public const string LocationService = "location";
 
 		public virtual Context ApplicationContext => AndroidSystem.Application;
 

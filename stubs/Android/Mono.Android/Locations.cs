@@ -7,6 +7,8 @@ namespace Android.Locations
 
 	public class LocationManager : Java.Lang.Object
 	{
+		public const string GpsProvider = "gps";
+
 		public Location GetLastKnownLocation(string provider)
 		{
 			return null;

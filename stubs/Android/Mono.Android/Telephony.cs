@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android: Android.Telephony (TelephonyManager.NetworkOperator, SmsManager: a sent SMS is recorded and its sent/delivered intents broadcast).
+// Stand-in for Mono.Android: Android.Telephony (TelephonyManager.NetworkOperator, SmsResultError codes, SmsManager: a sent SMS is recorded and its sent/delivered intents broadcast).
 using Android.App;
 using Xamarin.Forms;
 
@@ -7,6 +7,14 @@ namespace Android.Telephony
 	public class TelephonyManager : Java.Lang.Object
 	{
 		public string NetworkOperator => AndroidSystem.NetworkOperator;
+	}
+
+	public enum SmsResultError
+	{
+		GenericFailure = 1,
+		RadioOff = 2,
+		NullPdu = 3,
+		NoService = 4,
 	}
 
 	public sealed class SmsManager : Java.Lang.Object
