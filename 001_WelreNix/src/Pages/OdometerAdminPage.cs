@@ -133,13 +133,13 @@ namespace WelreNix.Pages
                     }
                     UserDialogs.Instance.ShowLoading(AppResources.PleaseWait, MaskType.Gradient);
                     await Task.Delay(1000);
-                    var data = new DataFetcher(
+                    var dataFetcher = new DataFetcher(
                         Settings.UserNameSettings,
                         Settings.PasswordSettings,
                         APIUtils.GetServerURL(Settings.ServerURLSettings),
                         APIUtils.GetAPIKey());
                     var date = _datePicker.Date.Add(_timePicker.Time);
-                    var putResult = await data.PutOdometerValueAsync(_unit.UnitId, double.Parse(_valueEntry.Text), date);
+                    var putResult = await dataFetcher.PutOdometerValueAsync(_unit.UnitId, double.Parse(_valueEntry.Text), date);
                     if (putResult == false)
                     {
                         UserDialogs.Instance.HideLoading();
@@ -170,7 +170,7 @@ namespace WelreNix.Pages
 
             #endregion labels and buttons
 
-            var topGrid = new StackLayout
+            var topStackLayout = new StackLayout
             {
                 Children = {
 					dateLabel,
@@ -184,7 +184,7 @@ namespace WelreNix.Pages
 				}
             };
 
-            rootGrid.Children.Add(topGrid, 0, 0);
+            rootGrid.Children.Add(topStackLayout, 0, 0);
             rootGrid.Children.Add(saveButton, 0, 1);
 
             var scrollView = new ScrollView
@@ -238,13 +238,13 @@ namespace WelreNix.Pages
 
         private async Task<NVCAPIOdometerValues> GetOdometerValues()
         {
-            var data = new DataFetcher(
+            var dataFetcher = new DataFetcher(
                     Settings.UserNameSettings,
                     Settings.PasswordSettings,
                     APIUtils.GetServerURL(Settings.ServerURLSettings),
                     APIUtils.GetAPIKey());
 
-            return await data.GetOdometerValuesAsync(DateTime.Now.AddYears(-10), DateTime.Now.AddDays(1), _unit.UnitId);
+            return await dataFetcher.GetOdometerValuesAsync(DateTime.Now.AddYears(-10), DateTime.Now.AddDays(1), _unit.UnitId);
         }
 
         private Tuple<bool, string> CheckInputs()
@@ -313,7 +313,7 @@ namespace WelreNix.Pages
                 HasUnevenRows = hasUnevenRows,
                 ItemTemplate = new DataTemplate(() =>
                 {
-                    var stackLayout = new Grid()
+                    var cellGrid = new Grid()
                     {
                         BackgroundColor = Color.Transparent,
                         Padding = new Thickness(0),
@@ -337,16 +337,16 @@ namespace WelreNix.Pages
                         FontAttributes = FontAttributes.Bold
                     };
                     dateLabel.SetBinding(Label.TextProperty, "Date");
-                    stackLayout.Children.Add(dateLabel, 1, 0);
+                    cellGrid.Children.Add(dateLabel, 1, 0);
 
                     var valueLabel = new Label()
                     {
                         FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Label))
                     };
                     valueLabel.SetBinding(Label.TextProperty, "Value");
-                    stackLayout.Children.Add(valueLabel, 2, 0);
+                    cellGrid.Children.Add(valueLabel, 2, 0);
 
-                    return new ViewCell { View = stackLayout };
+                    return new ViewCell { View = cellGrid };
                 })
             };
             Content = _odometerListView;

@@ -207,8 +207,8 @@ namespace WelreNix.Pages
 
                         navButton.Clicked += async (object sender, EventArgs e) =>
                         {
-                            var _topObject = (UnitButton)sender;
-                            var _unitId = _topObject.UnitId;
+                            var _unitButton = (UnitButton)sender;
+                            var _unitId = _unitButton.UnitId;
 
                             if (_unitId == 0)
                                 return;
@@ -413,11 +413,11 @@ namespace WelreNix.Pages
             UpdateStatusBar();
 
             //Init the circle info
-            var _posList2 = App.OnlineDataFetcher != null
+            var _allPositions = App.OnlineDataFetcher != null
                 ? Settings.OrderByUnitLabelSettings ? App.OnlineDataFetcher.OnlinePositions.OrderBy(p => p.Unit.Label).ToList() : App.OnlineDataFetcher.OnlinePositions.OrderByDescending(p => p.Date).ToList()
                 : new List<NVCAPIOnlinePosition>();
 
-            _topBar.UpdatenfoLabels(_posList2);
+            _topBar.UpdatenfoLabels(_allPositions);
         }
 
         protected override void OnAppearing()

@@ -137,11 +137,11 @@ namespace WelreNix.Pages
 
                 if (_parkingInfo != null && _parkingInfo.MobileParkings.MobileParkings.Any())
                 {
-                    var information = await UserDialogs.Instance.ConfirmAsync(AppResources.ReallyParking,
+                    var confirmed = await UserDialogs.Instance.ConfirmAsync(AppResources.ReallyParking,
                                                                               "NavCenter Plus",
                                                                               AppResources.Yes,
                                                                               AppResources.No);
-                    if (!information)
+                    if (!confirmed)
                     {
                         return;
                     }
@@ -264,8 +264,7 @@ namespace WelreNix.Pages
                                                _stateByLastClick,
                                                unitLastOnlinePosition);
 
-                var parkingInfo = await df.GetActiveMobileParkingsAsync(_unit.UnitId);
-                _parkingInfo = parkingInfo;
+                _parkingInfo = await df.GetActiveMobileParkingsAsync(_unit.UnitId);
 
                 var parking = _parkingInfo.MobileParkings.MobileParkings.LastOrDefault();
                 _activeParkingLabel.Text = parking != null ? parking.ToString() : AppResources.NoActiveMobileParking;
@@ -333,8 +332,7 @@ namespace WelreNix.Pages
                                                             _stateByLastClick,
                                                             unitLastOnlinePosition);
 
-                                var parkingInfo = await df.GetActiveMobileParkingsAsync(_unit.UnitId);
-                                _parkingInfo = parkingInfo;
+                                _parkingInfo = await df.GetActiveMobileParkingsAsync(_unit.UnitId);
 
                                 var parking = _parkingInfo.MobileParkings.MobileParkings.LastOrDefault();
                                 _activeParkingLabel.Text = parking != null ? parking.ToString() : AppResources.NoActiveMobileParking;

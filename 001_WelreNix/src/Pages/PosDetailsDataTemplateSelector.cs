@@ -109,7 +109,7 @@ namespace WelreNix.Pages {
 
             if (onlinePosition.HasRPM || isRpmDataPointInCurrentDP) {
                 cells.Add(new TrendsPosDetailsCellData {
-                    LabelLabel = $"{"RPM"}:",
+                    LabelLabel = "RPM:",
                     ValueLabel = $"{onlinePosition.RPMText}",
                     DataType = PosDetailsCellData.PosDetailsType.RPMType,
                     HasChart = true,
@@ -122,16 +122,16 @@ namespace WelreNix.Pages {
             bool isFuelLevelAsPercentInDP = currentDataPoints != null &&
                             currentDataPoints.FirstOrDefault(d =>
                                     d.Type == ((int)PosDetailsCellData.PosDetailsType.FuelLevelPercentType))
-                                                is var f1 &&
-                                    f1 != null &&
-                                    f1.Points.Any();
+                                                is var fuelPercentPoints &&
+                                    fuelPercentPoints != null &&
+                                    fuelPercentPoints.Points.Any();
 
             bool isFuelLevelAsLitersInDP = currentDataPoints != null &&
                             currentDataPoints.FirstOrDefault(d =>
                                     d.Type == ((int)PosDetailsCellData.PosDetailsType.FuelLevelLiterType))
-                                                is var f2 &&
-                                    f2 != null &&
-                                    f2.Points.Any();
+                                                is var fuelLiterPoints &&
+                                    fuelLiterPoints != null &&
+                                    fuelLiterPoints.Points.Any();
 
             if (onlinePosition.HasFueLevel || isFuelLevelAsPercentInDP || isFuelLevelAsLitersInDP) {
                 cells.Add(new TrendsPosDetailsCellData {

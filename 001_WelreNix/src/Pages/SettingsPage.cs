@@ -23,7 +23,7 @@ namespace WelreNix.Pages
             NavigationPage.SetHasNavigationBar(this, true);
             Title = AppResources.Settings;
 
-            var absoluteLayout = new Grid
+            var rootGrid = new Grid
             {
                 Padding = new Thickness(10),
                 BackgroundColor = WELNOLIOColors.ColorWithTrancparency(Color.White, 0.9),
@@ -193,18 +193,18 @@ namespace WelreNix.Pages
             userGrid.Children.Add(userNameValueLabel, 1, 0);
             grid.Children.Add(userGrid, 0, 5);
 
-            var clearFavUnitsButton = new Button
+            var changePasswordButton = new Button
             {
                 Text = AppResources.ChangePassword.ToUpper(),
                 BackgroundColor = WELNOLIOColors.Orange,
                 TextColor = Color.White,
                 FontAttributes = FontAttributes.Bold,
             };
-            clearFavUnitsButton.Clicked += async (sender, e) =>
+            changePasswordButton.Clicked += async (sender, e) =>
             {
                 await Navigation.PushAsync(new ChangePasswordPage());
             };
-            grid.Children.Add(clearFavUnitsButton, 0, 6);
+            grid.Children.Add(changePasswordButton, 0, 6);
 
             var unitsLabel = new Label
             {
@@ -214,20 +214,20 @@ namespace WelreNix.Pages
             };
             grid.Children.Add(unitsLabel, 0, 7);
 
-            var reportsButton = new Button
+            var alertsButton = new Button
             {
                 Text = AppResources.Alerts.ToUpper(),
                 BackgroundColor = WELNOLIOColors.Orange,
                 TextColor = Color.White,
                 FontAttributes = FontAttributes.Bold,
             };
-            reportsButton.Clicked += async (sender, e) =>
+            alertsButton.Clicked += async (sender, e) =>
             {
                 List<NVCAPIUnit> units = App.OnlineDataFetcher.OnlinePositions.Select(p => p.Unit).OrderBy(u => u.Label).ToList();
                 var unitPage = new UnitsPage(UnitsPage.UnitsPageMode.AlertAdmin, units);
                 await Navigation.PushAsync(unitPage);
             };
-            grid.Children.Add(reportsButton, 0, 8);
+            grid.Children.Add(alertsButton, 0, 8);
 
             var reportsLabel = new Label
             {
@@ -237,40 +237,40 @@ namespace WelreNix.Pages
             };
             grid.Children.Add(reportsLabel, 0, 9);
 
-            var drivingLog = new Button
+            var drivingLogButton = new Button
             {
                 Text = AppResources.DrivingLog.ToUpper(),
                 BackgroundColor = WELNOLIOColors.Orange,
                 TextColor = Color.White,
                 FontAttributes = FontAttributes.Bold,
             };
-            drivingLog.Clicked += async (sender, e) =>
+            drivingLogButton.Clicked += async (sender, e) =>
             {
                 var drivingLogSettingsPage = new DrivingLogSettingsPage();
                 await Navigation.PushAsync(drivingLogSettingsPage);
             };
-            grid.Children.Add(drivingLog, 0, 10);
+            grid.Children.Add(drivingLogButton, 0, 10);
 
-            var stackLayout = new ScrollView
+            var scrollView = new ScrollView
             {
                 Content = grid,
             };
-            absoluteLayout.Children.Add(stackLayout, 0, 0);
+            rootGrid.Children.Add(scrollView, 0, 0);
 
-            var launchSite = new Button
+            var aboutButton = new Button
             {
                 Text = AppResources.About.ToUpper(),
                 BackgroundColor = WELNOLIOColors.DarkOrange,
-                TextColor = Xamarin.Forms.Color.White,
+                TextColor = Color.White,
                 FontAttributes = FontAttributes.Bold,
             };
-            launchSite.Clicked += async (sender, e) =>
+            aboutButton.Clicked += async (sender, e) =>
             {
                 await Navigation.PushAsync(new AboutPage());
             };
 
-            absoluteLayout.Children.Add(launchSite, 0, 1);
-            Content = absoluteLayout;
+            rootGrid.Children.Add(aboutButton, 0, 1);
+            Content = rootGrid;
         }
 
         #endregion Constructors

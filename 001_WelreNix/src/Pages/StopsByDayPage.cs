@@ -111,14 +111,14 @@ namespace WelreNix.Pages
 
                     //Second column -> title, distance and address, nested grid --------
 
-                    var secondColumnStackLayout = new Grid
+                    var secondColumnGrid = new Grid
                     {
                         Padding = new Thickness(0, 0, 0, 0)
                     };
                     //Three rows - title, distance, address
-                    secondColumnStackLayout.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
-                    secondColumnStackLayout.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
-                    secondColumnStackLayout.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+                    secondColumnGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+                    secondColumnGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
+                    secondColumnGrid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(1, GridUnitType.Star) });
 
                     var firstLabel = new Label
                     {
@@ -128,7 +128,7 @@ namespace WelreNix.Pages
                         VerticalTextAlignment = TextAlignment.Center
                     };
                     firstLabel.SetBinding(Label.TextProperty, "DateWithType");
-                    secondColumnStackLayout.Children.Add(firstLabel, 0, 0);
+                    secondColumnGrid.Children.Add(firstLabel, 0, 0);
 
                     //Second row -> Distance
 
@@ -141,7 +141,7 @@ namespace WelreNix.Pages
                     distanceGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = Device.RuntimePlatform == Device.Android ? new GridLength(70) : new GridLength(50) });
                     distanceGrid.ColumnDefinitions.Add(new ColumnDefinition { Width = new GridLength(1, GridUnitType.Star) });
 
-                    var distanceString = new Label
+                    var distanceLabel = new Label
                     {
                         Margin = new Thickness(0, 0, 0, 0),
                         FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
@@ -149,21 +149,21 @@ namespace WelreNix.Pages
                         VerticalTextAlignment = TextAlignment.Center,
                         TextColor = WELNOLIOColors.DarkGrey
                     };
-                    distanceString.Text = $"{AppResources.DistanceKm}:";
-                    distanceGrid.Children.Add(distanceString, 0, 0);
+                    distanceLabel.Text = $"{AppResources.DistanceKm}:";
+                    distanceGrid.Children.Add(distanceLabel, 0, 0);
 
-                    var distanceValueString = new Label
+                    var distanceValueLabel = new Label
                     {
                         Margin = new Thickness(0, 0, 0, 0),
                         FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
                         VerticalTextAlignment = TextAlignment.Center,
                         TextColor = WELNOLIOColors.DarkGrey
                     };
-                    distanceValueString.SetBinding(Label.TextProperty, "DistanceKmString");
-                    distanceGrid.Children.Add(distanceValueString, 1, 0);
+                    distanceValueLabel.SetBinding(Label.TextProperty, "DistanceKmString");
+                    distanceGrid.Children.Add(distanceValueLabel, 1, 0);
 
 
-                    var odometerString = new Label
+                    var odometerLabel = new Label
                     {
                         Margin = new Thickness(0, 0, 0, 0),
                         FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
@@ -171,20 +171,20 @@ namespace WelreNix.Pages
                         VerticalTextAlignment = TextAlignment.Center,
                         TextColor = WELNOLIOColors.DarkGrey
                     };
-                    odometerString.Text = $"{AppResources.Odometer}:";
-                    distanceGrid.Children.Add(odometerString, 2, 0);
+                    odometerLabel.Text = $"{AppResources.Odometer}:";
+                    distanceGrid.Children.Add(odometerLabel, 2, 0);
 
-                    var odometerValueString = new Label
+                    var odometerValueLabel = new Label
                     {
                         Margin = new Thickness(0, 0, 0, 0),
                         FontSize = Device.RuntimePlatform == Device.Android ? Device.GetNamedSize(NamedSize.Small, typeof(Label)) : Device.GetNamedSize(NamedSize.Micro, typeof(Label)),
                         VerticalTextAlignment = TextAlignment.Center,
                         TextColor = WELNOLIOColors.DarkGrey
                     };
-                    odometerValueString.SetBinding(Label.TextProperty, "OdometerString");
-                    distanceGrid.Children.Add(odometerValueString, 3, 0);
+                    odometerValueLabel.SetBinding(Label.TextProperty, "OdometerString");
+                    distanceGrid.Children.Add(odometerValueLabel, 3, 0);
 
-                    secondColumnStackLayout.Children.Add(distanceGrid, 0, 1);
+                    secondColumnGrid.Children.Add(distanceGrid, 0, 1);
 
                     var secondLabel = new Label
                     {
@@ -192,9 +192,9 @@ namespace WelreNix.Pages
                         TextColor = WELNOLIOColors.DarkGrey
                     };
                     secondLabel.SetBinding(Label.TextProperty, "AddressOrObject");
-                    secondColumnStackLayout.Children.Add(secondLabel, 0, 2);
+                    secondColumnGrid.Children.Add(secondLabel, 0, 2);
 
-                    cellGrid.Children.Add(secondColumnStackLayout, 1, 0);
+                    cellGrid.Children.Add(secondColumnGrid, 1, 0);
 
                     //Third column -> Arrow
 
@@ -227,7 +227,7 @@ namespace WelreNix.Pages
                     if (selectedParking == null)
                         return;
                         
-                    //test current track
+                    //firstStopsByDay current track
                     if (_track != null && _track.TrackPositions.Any())
                     {
                         await NavigateToTrackPage(selectedParking.FromDate, false);
@@ -351,22 +351,22 @@ namespace WelreNix.Pages
                 await Task.Delay(1000);
 
                 var dataFetcher = new DataFetcher(Settings.UserNameSettings, Settings.PasswordSettings, APIUtils.GetServerURL(Settings.ServerURLSettings), APIUtils.GetAPIKey());
-                var _stops = await dataFetcher.GetStopsByDayAsync (dateBoundaries.Item1, dateBoundaries.Item2, new List<int> { _stopsByDay.Unit.UnitId});
-                if (_stops == null) {
+                var stops = await dataFetcher.GetStopsByDayAsync (dateBoundaries.Item1, dateBoundaries.Item2, new List<int> { _stopsByDay.Unit.UnitId});
+                if (stops == null) {
                     UserDialogs.Instance.HideLoading();
                     await UserDialogs.Instance.AlertAsync(AppResources.NoDataForCreateReport, null, null);
                     return;
                 }
 
-                if (!_stops.Any())
+                if (!stops.Any())
                 {
                     UserDialogs.Instance.HideLoading();
                     await UserDialogs.Instance.AlertAsync(AppResources.NoDataForCreateReport, null, null);
                     return;
                 }
 
-                 var test = _stops [0];
-                if (!test.DayStops.Any()) {
+                 var firstStopsByDay = stops [0];
+                if (!firstStopsByDay.DayStops.Any()) {
                 UserDialogs.Instance.HideLoading();
                     await UserDialogs.Instance.AlertAsync(AppResources.NoDataForCreateReport, null, null);
                     return;
@@ -374,14 +374,14 @@ namespace WelreNix.Pages
                 
                 UserDialogs.Instance.HideLoading();
 
-                _stopsByDay = _stops.FirstOrDefault();
+                _stopsByDay = stops.FirstOrDefault();
                 _track = null;
                 //Create list of parkings
-           var stopsByDay = _stopsByDay.DayStops.FirstOrDefault();
-            if (stopsByDay == null)
+           var dayStops = _stopsByDay.DayStops.FirstOrDefault();
+            if (dayStops == null)
                 return;
 
-            var drivingLogEntries =  stopsByDay.DrivingLogEntriesForUI(Settings.DrivingLogParkingsSettings, Settings.DrivingLogIgnitionSettings, Settings.DrivingLogDigitSettings, Settings.DrivingLogBorderCrossingSettings, Settings.DrivingLogDriverEventSettings);
+            var drivingLogEntries =  dayStops.DrivingLogEntriesForUI(Settings.DrivingLogParkingsSettings, Settings.DrivingLogIgnitionSettings, Settings.DrivingLogDigitSettings, Settings.DrivingLogBorderCrossingSettings, Settings.DrivingLogDriverEventSettings);
             if (!drivingLogEntries.Any())
                 return;
             

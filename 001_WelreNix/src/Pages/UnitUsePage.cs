@@ -180,8 +180,8 @@ namespace WelreNix.Pages
 		      grid.Children.Add(dist, 2, 1);
 		      #endregion DistanceKm
 
-		      #region Clock
-		      var lClock = new Label
+		      #region Odometer
+		      var lOdometer = new Label
 		      {
 			      Margin = new Thickness(0),
 			      FontSize = Device.RuntimePlatform == Device.Android
@@ -192,9 +192,9 @@ namespace WelreNix.Pages
 			      TextColor = WELNOLIOColors.DarkGrey,
 			      Text = $"{AppResources.Odometer}:"
 		      };
-		      grid.Children.Add(lClock, 1, 2);
+		      grid.Children.Add(lOdometer, 1, 2);
 
-		      var clock = new Label
+		      var odometer = new Label
 		      {
 			      Margin = new Thickness(0),
 			      FontSize = Device.RuntimePlatform == Device.Android
@@ -203,9 +203,9 @@ namespace WelreNix.Pages
 			      VerticalTextAlignment = TextAlignment.Center,
 			      TextColor = WELNOLIOColors.DarkGrey
 		      };
-		      clock.SetBinding(Label.TextProperty, "OdometerString");
-		      grid.Children.Add(clock, 2, 2);
-		      #endregion Clock
+		      odometer.SetBinding(Label.TextProperty, "OdometerString");
+		      grid.Children.Add(odometer, 2, 2);
+		      #endregion Odometer
 
 		      #region WorkingTime
 		      var lWorkingTime = new Label
@@ -264,7 +264,7 @@ namespace WelreNix.Pages
               if (d == null)
                   return;
 
-              var dateBoundaries = NavCenterCore.Utils.Date.GetBoundaries(d.Day);
+              var dateBoundaries = Date.GetBoundaries(d.Day);
 
               UserDialogs.Instance.ShowLoading(AppResources.PleaseWait);
               await Task.Delay(500);

@@ -168,12 +168,10 @@ namespace WelreNix.Pages
 
                 mainGrid.Children.Add(grid, 1, 0);
 
-                var cell = new ViewCell
+                return new ViewCell
                 {
                     View = mainGrid
                 };
-
-                return cell;
                 })
             };
 
